@@ -1,0 +1,112 @@
+using UnityEngine;
+using LitJson;
+using Holoville.HOTween;
+using Holoville.HOTween.Plugins.Core;
+using Holoville.HOTween.Core.Easing;
+
+/// <summary>
+/// Tile for one day of the daily challenge; a completed day hides the reward, a question-mark day
+/// hides both the reward and the completed mark.
+/// </summary>
+public class DailyChallengeItem : MonoBehaviour
+{
+	private const string mDayKeyword = "Day";
+	public tk2dTextMesh mDay;
+	public GameObject mRewardGO;
+	public tk2dSprite mRewardSprite;
+	public tk2dTextMesh mRewardAmount;
+	public GameObject mCompletedGO;
+	public tk2dSprite mFrameSprite;
+	
+	public ChallengeController.DailyChallengeItemData mData;
+	public void setData(ChallengeController.DailyChallengeItemData data)
+	{
+		mData = data;
+		refresh();
+	}
+	
+	public void refresh()
+	{
+		if(mData.mIsCompleted)
+		{
+			mCompletedGO.SetActive(true);
+			mRewardGO.SetActive(false);
+			// Frame sprite name is built from the day number, e.g. day 3 gives "Day 3".
+			mFrameSprite.SetSprite("Day " + mData.mDay);
+		}
+		else if(mData.mIsQuestionMark)
+		{
+			mCompletedGO.SetActive(false);
+			mRewardGO.SetActive(false);
+			mFrameSprite.SetSprite("daily_reward_unknown");
+		}
+		else
+		{
+			mCompletedGO.SetActive(false);
+			mRewardGO.SetActive(true);
+			mRewardSprite.SetSprite(mData.mRewardSpriteName);
+			mRewardAmount.text = mData.mRewardAmount.ToString("#,0");
+
+			mFrameSprite.SetSprite("Day " + mData.mDay);
+		}
+		
+		// The localized "Day" text is a format string that receives the day number as its first
+		// argument.
+		mDay.text = string.Format(LanguageManager.Instance.GetTextValue(mDayKeyword), mData.mDay);
+	}
+}
+
+/// <summary>
+/// Tile for one weekly challenge showing its reward, title and progress bar.
+/// </summary>
+public class WeeklyChallengeItem : MonoBehaviour
+{	
+	public tk2dSprite mRewardSprite;
+	public tk2dTextMesh mRewardAmount;
+	public tk2dTextMesh mChallengeTitle;
+	public tk2dClippedSprite mBarClippedSprite;
+	public tk2dTextMesh mBarText;
+	public tk2dSprite mFrameSprite;
+	
+	public ChallengeController.WeeklyChallengeItemData mData;
+	
+	public void setData(ChallengeController.WeeklyChallengeItemData data)
+	{
+		mData = data;
+		refresh();
+	}
+	
+	public void refresh()
+	{
+		mRewardSprite.SetSprite(mData.mRewardSpriteName);
+		mRewardAmount.text = mData.mRewardAmount.ToString("#,0");
+		
+		mChallengeTitle.text = mData.mChallengeTitle;
+		
+		int progress = (int)mData.mProgress;
+		// Caps the label at the max so overshoot shows e.g. "1,000" for progress 1,250 of 1,000;
+		// the bar below is not capped.
+		progress = Mathf.Min(progress, (int)mData.mMax);
+		mBarText.text = progress.ToString("#,0");
+		// Clip width is the raw progress fraction, e.g. 250 of 1,000 shows a quarter of the bar.
+		mBarClippedSprite.clipTopRight = new Vector2(mData.mProgress/mData.mMax, 1.0f);
+		
+		string frame = "weekly_reward_";
+		if(mData.mRewardType == ChallengeController.WeeklyChallengeItemData.RewardType.COIN)
+		{
+			frame += "coin";
+			// Coin rewards of 5,000 or more use the plural frame "weekly_reward_coins"; gems
+			// always use "weekly_reward_gems".
+			if(mData.mRewardAmount >= 5000)
+			{
+				frame += "s";
+			}
+		}
+		else
+		{
+			frame += "gems";
+		}
+		
+		mFrameSprite.SetSprite(frame);
+	}
+}
