@@ -87,6 +87,12 @@ namespace UnityEngine
 
         public Transform transform => m_Transform;
         public GameObject gameObject => this;
+        public Rigidbody2D rigidbody2D => GetComponent<Rigidbody2D>();
+        public Collider2D collider2D => GetComponent<Collider2D>();
+        public Renderer renderer => GetComponent<Renderer>();
+        public AudioSource audio => GetComponent<AudioSource>();
+        public Camera camera => GetComponent<Camera>();
+        public Animation animation => GetComponent<Animation>();
         public bool activeSelf => m_ActiveSelf;
         public bool activeInHierarchy => !m_IsPrefab && !m_Destroyed && m_ActiveSelf && (m_Transform.parent == null || m_Transform.parent.gameObject.activeInHierarchy);
         [Obsolete] public bool active { get => activeInHierarchy; set => SetActive(value); }
