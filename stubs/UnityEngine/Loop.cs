@@ -17,6 +17,7 @@ namespace UnityEngine
         static string s_PendingScene;
         static AsyncOperation s_PendingOp;
         static float s_FixedTime;
+        static bool s_QuitSent;
 
         public static string ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
         public static bool QuitRequested;
@@ -48,6 +49,19 @@ namespace UnityEngine
             Coroutines.Resume(Coroutines.Phase.EndOfFrame);
             Scene.FlushDestroys();
             if (s_PendingScene != null) LoadPending();
+            if (QuitRequested && !s_QuitSent) { s_QuitSent = true; SendToAll("OnApplicationQuit"); }
+        }
+
+        // Stand-in API: the application goes to the background (true) or comes back (false).
+        public static void SetPaused(bool paused)
+        {
+            SendToAll("OnApplicationPause", paused);
+            SendToAll("OnApplicationFocus", !paused);
+        }
+        static void SendToAll(string message, params object[] args)
+        {
+            foreach (var mb in Scene.s_Behaviours.ToArray())
+                if (mb.m_Active && !mb.m_Destroyed) Messages.Call(mb, message, args);
         }
 
         public static void Run(float seconds, float dt = 1f / 30)
@@ -65,7 +79,7 @@ namespace UnityEngine
             Resources.ClearCache();
             s_PendingScene = null; s_PendingOp = null; s_FixedTime = 0f;
             Application.m_LoadedLevelName = ""; Application.m_LoadedLevel = -1;
-            QuitRequested = false; LastOpenedURL = null;
+            QuitRequested = false; s_QuitSent = false; LastOpenedURL = null;
             Time.Reset(); Input.Reset(); PlayerPrefs.Load();
             Exceptions.Clear();
             OnReset?.Invoke();
@@ -106,9 +120,9 @@ namespace UnityEngine
             Scene.DestroyAll(true);
             Application.m_LoadedLevelName = name;
             Application.m_LoadedLevel = SceneIndex(name);
+            Time.m_LevelLoadTime = Time.time;
             try { s_Scenes[name](); } catch (Exception e) { Messages.Report(e); }
-            foreach (var mb in Scene.s_Behaviours.ToArray())
-                if (mb.m_Active) Messages.Call(mb, "OnLevelWasLoaded", Application.m_LoadedLevel);
+            SendToAll("OnLevelWasLoaded", Application.m_LoadedLevel);
             if (op != null) op.m_Done = true;
         }
 
@@ -150,7 +164,8 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1f;
         public static float unscaledTime => s_Unscaled;
         public static float unscaledDeltaTime => s_UnscaledDelta;
-        public static float timeSinceLevelLoad => time;
+        internal static float m_LevelLoadTime;
+        public static float timeSinceLevelLoad => time - m_LevelLoadTime;
         public static float realtimeSinceStartup => (float)s_Clock.Elapsed.TotalSeconds;
         public static int frameCount { get; private set; }
 
@@ -163,7 +178,7 @@ namespace UnityEngine
         }
         internal static void Reset()
         {
-            time = 0f; s_Delta = 0f; s_Unscaled = 0f; s_UnscaledDelta = 0f; frameCount = 0;
+            time = 0f; m_LevelLoadTime = 0f; s_Delta = 0f; s_Unscaled = 0f; s_UnscaledDelta = 0f; frameCount = 0;
             timeScale = 1f; fixedDeltaTime = 0.02f; m_InFixed = false;
         }
     }

@@ -24,16 +24,16 @@ namespace UnityEngine
     public static class Resources
     {
         static readonly string[] s_TextExtensions = { ".xml", ".txt", ".json", ".bytes", ".csv" };
-        static readonly Dictionary<(string, Type), Object> s_Cache = new Dictionary<(string, Type), Object>();
+        static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
         internal static void ClearCache() => s_Cache.Clear();
 
         public static Object Load(string path) => Load(path, typeof(Object));
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
         public static Object Load(string path, Type systemTypeInstance)
         {
-            if (s_Cache.TryGetValue((path, systemTypeInstance), out var cached) && cached) return cached;
+            if (s_Cache.TryGetValue(path, out var cached) && cached && systemTypeInstance.IsInstanceOfType(cached)) return cached;
             var obj = LoadNew(path, systemTypeInstance);
-            if (obj != null) { obj.name = Path.GetFileName(path); s_Cache[(path, systemTypeInstance)] = obj; }
+            if (obj != null) { obj.name = Path.GetFileName(path); s_Cache[path] = obj; }
             return obj;
         }
         public static T[] LoadAll<T>(string path) where T : Object => Array.Empty<T>();
