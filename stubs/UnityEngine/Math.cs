@@ -360,8 +360,9 @@ namespace UnityEngine
 
     public static class Random
     {
-        static System.Random rng = new System.Random();
-        public static int seed { set => rng = new System.Random(value); }
+        static int s_Seed = Environment.TickCount;
+        static System.Random rng = new System.Random(s_Seed);
+        public static int seed { get => s_Seed; set { s_Seed = value; rng = new System.Random(value); } }
         public static float value => (float)rng.NextDouble();
         public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
         public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);

@@ -158,8 +158,8 @@ namespace UnityEngine
         public float aspect => pixelHeight == 0 ? 1f : pixelWidth / pixelHeight;
 
         public static Camera main => allCameras.FirstOrDefault(c => c.CompareTag("MainCamera"));
+        public static Camera[] allCameras => Object.FindObjectsOfType<Camera>().Where(c => c.enabled).ToArray();
         public static Camera current => main;
-        public static Camera[] allCameras => Object.FindObjectsOfType<Camera>();
         public static int allCamerasCount => allCameras.Length;
 
         Vector2 HalfSize => new Vector2(orthographicSize * aspect, orthographicSize);
