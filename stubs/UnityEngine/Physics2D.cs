@@ -5,8 +5,6 @@ using System.Linq;
 namespace UnityEngine
 {
     public enum ForceMode2D { Force = 0, Impulse = 1 }
-    public enum RigidbodySleepMode2D { NeverSleep = 0, StartAwake = 1, StartAsleep = 2 }
-    public enum CollisionDetectionMode2D { None = 0, Continuous = 1 }
 
     public struct LayerMask
     {
@@ -25,8 +23,6 @@ namespace UnityEngine
             s_Names.Add(layerName);
             return s_Names.Count - 1;
         }
-        public static string LayerToName(int layer) => layer >= 0 && layer < s_Names.Count ? s_Names[layer] : "";
-        public static int GetMask(params string[] layerNames) => layerNames.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (m, l) => m | (1 << l));
     }
 
     public class PhysicsMaterial2D : Object
@@ -34,14 +30,12 @@ namespace UnityEngine
         public PhysicsMaterial2D() { }
         public PhysicsMaterial2D(string name) { this.name = name; }
         public float friction { get; set; } = 0.4f;
-        public float bounciness { get; set; }
     }
 
     public class Collider2D : Behaviour
     {
         public bool isTrigger { get; set; }
         public Vector2 offset { get; set; }
-        public Vector2 center { get => offset; set => offset = value; }
         public PhysicsMaterial2D sharedMaterial { get; set; }
         public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
         public Bounds bounds
@@ -54,7 +48,6 @@ namespace UnityEngine
             }
         }
         internal virtual Vector2 Extents() => Vector2.zero;
-        public bool OverlapPoint(Vector2 point) => Physics2D.Overlaps(this, point);
     }
 
     public class BoxCollider2D : Collider2D
@@ -81,12 +74,8 @@ namespace UnityEngine
         public float gravityScale { get; set; } = 1f;
         public float mass { get; set; } = 1f;
         public float drag { get; set; }
-        public float angularDrag { get; set; } = 0.05f;
         public bool isKinematic { get; set; }
         public bool fixedAngle { get; set; }
-        public bool simulated { get; set; } = true;
-        public RigidbodySleepMode2D sleepMode { get; set; } = RigidbodySleepMode2D.StartAwake;
-        public CollisionDetectionMode2D collisionDetectionMode { get; set; }
         public Vector2 position { get => transform.position; set => transform.position = new Vector3(value.x, value.y, transform.position.z); }
         public float rotation { get => transform.eulerAngles.z; set => transform.eulerAngles = new Vector3(0, 0, value); }
         internal Vector2 m_Force;
@@ -95,13 +84,7 @@ namespace UnityEngine
         {
             if (mode == ForceMode2D.Impulse) velocity += force / mass; else m_Force += force;
         }
-        public void AddTorque(float torque) { }
         public void MovePosition(Vector2 position) => m_MoveTarget = position;
-        public void MoveRotation(float angle) => rotation = angle;
-        public bool IsSleeping() => false;
-        public bool IsAwake() => true;
-        public void Sleep() { }
-        public void WakeUp() { }
     }
 
     public struct ContactPoint2D
@@ -125,20 +108,18 @@ namespace UnityEngine
         public GameObject gameObject => m_Collider != null ? m_Collider.gameObject : null;
         public ContactPoint2D[] contacts => m_Contacts;
         public Vector2 relativeVelocity => m_RelativeVelocity;
-        public bool enabled => true;
     }
 
     public struct RaycastHit2D
     {
         internal Collider2D m_Collider;
-        internal Vector2 m_Point, m_Normal, m_Centroid;
+        internal Vector2 m_Point, m_Normal;
         internal float m_Distance, m_Fraction;
         public Collider2D collider => m_Collider;
-        public Vector2 point { get => m_Point; set => m_Point = value; }
-        public Vector2 normal { get => m_Normal; set => m_Normal = value; }
-        public Vector2 centroid { get => m_Centroid; set => m_Centroid = value; }
-        public float distance { get => m_Distance; set => m_Distance = value; }
-        public float fraction { get => m_Fraction; set => m_Fraction = value; }
+        public Vector2 point => m_Point;
+        public Vector2 normal => m_Normal;
+        public float distance => m_Distance;
+        public float fraction => m_Fraction;
         public Transform transform => m_Collider != null ? m_Collider.transform : null;
         public Rigidbody2D rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
         public static implicit operator bool(RaycastHit2D hit) => hit.m_Collider != null;
@@ -149,32 +130,14 @@ namespace UnityEngine
         public const int DefaultRaycastLayers = ~(1 << 2);
         public const int AllLayers = -1;
         public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
-        public static bool queriesHitTriggers { get; set; } = true;
-        public static bool raycastsHitTriggers { get => queriesHitTriggers; set => queriesHitTriggers = value; }
-        static readonly HashSet<(int, int)> s_Ignored = new HashSet<(int, int)>();
-
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
-        {
-            var k = (Mathf.Min(layer1, layer2), Mathf.Max(layer1, layer2));
-            if (ignore) s_Ignored.Add(k); else s_Ignored.Remove(k);
-        }
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => s_Ignored.Contains((Mathf.Min(layer1, layer2), Mathf.Max(layer1, layer2)));
-        public static void IgnoreCollision(Collider2D collider1, Collider2D collider2, bool ignore = true) { }
 
         // One fixed step of the simulation; called by EngineLoop after FixedUpdate.
         internal static void Simulate(float dt) { }
-        internal static bool Overlaps(Collider2D c, Vector2 point) => false;
 
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) =>
             RaycastAll(origin, direction, distance, layerMask).FirstOrDefault();
         public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) => new RaycastHit2D[0];
-        public static RaycastHit2D Linecast(Vector2 start, Vector2 end, int layerMask = DefaultRaycastLayers) =>
-            Raycast(start, end - start, (end - start).magnitude, layerMask);
         public static Collider2D[] OverlapAreaAll(Vector2 pointA, Vector2 pointB, int layerMask = DefaultRaycastLayers) => new Collider2D[0];
-        public static Collider2D OverlapArea(Vector2 pointA, Vector2 pointB, int layerMask = DefaultRaycastLayers) => OverlapAreaAll(pointA, pointB, layerMask).FirstOrDefault();
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers) => new Collider2D[0];
-        public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers) => OverlapCircleAll(point, radius, layerMask).FirstOrDefault();
-        public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask = DefaultRaycastLayers) => new Collider2D[0];
-        public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers) => OverlapPointAll(point, layerMask).FirstOrDefault();
     }
 }

@@ -36,9 +36,6 @@ namespace UnityEngine
             if (obj != null) { obj.name = Path.GetFileName(path); s_Cache[path] = obj; }
             return obj;
         }
-        public static T[] LoadAll<T>(string path) where T : Object => Array.Empty<T>();
-        public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation { m_Done = true };
-        public static void UnloadAsset(Object assetToUnload) { }
 
         static Object LoadNew(string path, Type type)
         {
