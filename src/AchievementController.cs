@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using SELDELOR.Social;
+using Social;
 
 /// <summary>
 /// Menu with two tabs, achievements and statistics. Both tabs share one scroll area and swap its

@@ -92,7 +92,7 @@ public class WeeklyChallengeItem : MonoBehaviour
 		mBarClippedSprite.clipTopRight = new Vector2(mData.mProgress/mData.mMax, 1.0f);
 		
 		string frame = "weekly_reward_";
-		if(mData.mRewardType == ChallengeController.WeeklyChallengeItemData.RewardType.COIN)
+		if(mData.mRewardType == Social.Challenge.RewardType.Coin)
 		{
 			frame += "coin";
 			// Coin rewards of 5,000 or more use the plural frame "weekly_reward_coins"; gems

@@ -444,20 +444,20 @@ public class CharacterSelectionController : BaseController {
 		{
 			foreach (CharacterButton button in mCharacterButtonList)
 			{
-				SlideRelativeTo(button.transform, new Vector2(0.0f, -600), mCore.mSlideInDuration, EaseType: mCore.mEaseType);
+				SlideRelativeTo(button.transform, new Vector2(0.0f, -600), mCore.mSlideInDuration, 0.0f, mCore.mEaseType);
 			}
-			SlideRelativeTo(mTitle.transform, new Vector2(0.0f, -600), mCore.mSlideInDuration, EaseType: mCore.mEaseType);
-			SlideRelativeTo(mCharUnlockButton.transform, new Vector2(0.0f, 200), mCore.mSlideInDuration, EaseType: mCore.mEaseType);
-			SlideRelativeTo(mStartButtonTransform, new Vector2(0.0f, 200), mCore.mSlideInDuration, EaseType: mCore.mEaseType, TweenDelegate: true);
+			SlideRelativeTo(mTitle.transform, new Vector2(0.0f, -600), mCore.mSlideInDuration, 0.0f, mCore.mEaseType);
+			SlideRelativeTo(mCharUnlockButton.transform, new Vector2(0.0f, 200), mCore.mSlideInDuration, 0.0f, mCore.mEaseType);
+			SlideRelativeTo(mStartButtonTransform, new Vector2(0.0f, 200), mCore.mSlideInDuration, 0.0f, mCore.mEaseType, true);
 		} else
 		{
 			foreach (CharacterButton button in mCharacterButtonList)
 			{
-				SlideRelativeFrom(button.transform, new Vector2(0.0f, 600), mCore.mSlideInDuration, EaseType: mCore.mEaseType);
+				SlideRelativeFrom(button.transform, new Vector2(0.0f, 600), mCore.mSlideInDuration, 0.0f, mCore.mEaseType);
 			}
-			SlideRelativeFrom(mTitle.transform, new Vector2(0.0f, 600), mCore.mSlideInDuration, EaseType: mCore.mEaseType);
-			SlideRelativeFrom(mCharUnlockButton.transform, new Vector2(0.0f, -200), mCore.mSlideInDuration, EaseType: mCore.mEaseType);
-			SlideRelativeFrom(mStartButtonTransform, new Vector2(0.0f, -200), mCore.mSlideInDuration, EaseType: mCore.mEaseType, TweenDelegate: true);
+			SlideRelativeFrom(mTitle.transform, new Vector2(0.0f, 600), mCore.mSlideInDuration, 0.0f, mCore.mEaseType);
+			SlideRelativeFrom(mCharUnlockButton.transform, new Vector2(0.0f, -200), mCore.mSlideInDuration, 0.0f, mCore.mEaseType);
+			SlideRelativeFrom(mStartButtonTransform, new Vector2(0.0f, -200), mCore.mSlideInDuration, 0.0f, mCore.mEaseType, true);
 		}
 		
 		backButtonSlideIn(false);
@@ -479,11 +479,11 @@ public class CharacterSelectionController : BaseController {
 
 		foreach (CharacterButton button in mCharacterButtonList)
 		{
-			SlideRelativeTo(button.transform, new Vector2(0.0f, 600), mCore.mSlideOutDuration, EaseType: mCore.mEaseType);
+			SlideRelativeTo(button.transform, new Vector2(0.0f, 600), mCore.mSlideOutDuration, 0.0f, mCore.mEaseType);
 		}
-		SlideRelativeTo(mTitle.transform, new Vector2(0.0f, 600), mCore.mSlideOutDuration, EaseType: mCore.mEaseType);
-		SlideRelativeTo(mCharUnlockButton.transform, new Vector2(0.0f, -200), mCore.mSlideOutDuration, EaseType: mCore.mEaseType);
-		SlideRelativeTo(mStartButtonTransform, new Vector2(0.0f, -200), mCore.mSlideOutDuration, EaseType: mCore.mEaseType, TweenDelegate: true);
+		SlideRelativeTo(mTitle.transform, new Vector2(0.0f, 600), mCore.mSlideOutDuration, 0.0f, mCore.mEaseType);
+		SlideRelativeTo(mCharUnlockButton.transform, new Vector2(0.0f, -200), mCore.mSlideOutDuration, 0.0f, mCore.mEaseType);
+		SlideRelativeTo(mStartButtonTransform, new Vector2(0.0f, -200), mCore.mSlideOutDuration, 0.0f, mCore.mEaseType, true);
 
 		backButtonSlideOut(false);
 		talvirioButtonSlideOut(false);
@@ -647,12 +647,12 @@ public class CharacterSelectionController : BaseController {
 
 	private void slideInTitle()
 	{
-		SlideRelativeTo(mTitle.transform, new Vector2(0.0f, -300), mCore.mSlideInDuration, EaseType: mCore.mEaseType);
+		SlideRelativeTo(mTitle.transform, new Vector2(0.0f, -300), mCore.mSlideInDuration, 0.0f, mCore.mEaseType);
 	}
 
 	private void slideOutTitle()
 	{
-		SlideRelativeTo(mTitle.transform, new Vector2(0.0f, 300), mCore.mSlideOutDuration, EaseType: mCore.mEaseType);
+		SlideRelativeTo(mTitle.transform, new Vector2(0.0f, 300), mCore.mSlideOutDuration, 0.0f, mCore.mEaseType);
 	}
 
 	public void SlideInPurchaseMessage()

@@ -797,7 +797,7 @@ public class LevelSelectionController : BaseController
 		/// </summary>
 		public bool checkAchievement()
 		{
-			List<Achievement> achievementList = SocialManager.Instance.AchievementList;
+			List<AchievementData> achievementList = SocialManager.Instance.AchievementList;
 			
 			for(int a = 0; a < achievementList.Count; a++)
 			{

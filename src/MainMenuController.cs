@@ -394,7 +394,7 @@ public class MainMenuController : BaseController {
 			int currentDay = social.challengeDay;
 			int targetDay = currentDay + 1;
 			Reward reward = social.getRewardForDay(targetDay);
-			string currency = reward.mType == RewardType.COIN ? mCoinChar : mGemChar;
+			string currency = reward.mType == RewardType.Coin ? mCoinChar : mGemChar;
 			string dayReward = string.Format(LanguageManager.Instance.GetTextValue("MenuChallengeDailyReward"), targetDay, currency, reward.mAmount.ToString()); 
 			msg = dayReward;
 		}
@@ -426,7 +426,7 @@ public class MainMenuController : BaseController {
 				}
 			}
 			
-			string currency = weeklyChallenge.mReward.mType == RewardType.COIN ? mCoinChar : mGemChar;
+			string currency = weeklyChallenge.mReward.mType == RewardType.Coin ? mCoinChar : mGemChar;
 			
 			string weeklyReward = string.Format(LanguageManager.Instance.GetTextValue("MenuChallengeWeeklyReward"), weeklyChallengeIndex+1, currency, weeklyChallenge.mReward.mAmount.ToString());
 			msg = weeklyReward;

@@ -160,7 +160,7 @@ public class SplashScreen : MonoBehaviour
 
 			// Without external storage the data cannot be stored, so the flow ends on this notice
 			// and the OK button does nothing more.
-			if (state == DaldeTec.GooglePlayObbUtil.State.EXTERNAL_STORAGE_NOT_AVAILABLE)
+			if (state == DaldeTec.GooglePlayObbUtil.State.NO_EXTERNAL_STORAGE)
 			{
 				// External storage not available
 				mOBBView.SetActive(true);

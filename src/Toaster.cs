@@ -14,6 +14,7 @@ public class Toaster : MonoBehaviour
 	[System.Serializable]
 	public class ToastLayout
 	{
+		public const int ONLYTEXT = 1; // index in mToastLayoutList of the text-only layout
 		public GameObject mLayoutGO;
 		public tk2dTextMesh mTitle;
 		public tk2dTextMesh mLabel;
@@ -45,7 +46,7 @@ public class Toaster : MonoBehaviour
 			mTitle = LanguageManager.Instance.GetTextValue("ToastChallengeTitle");
 			// The character code picks the icon glyph for coins or for any other reward in the
 			// toast font.
-			string c = ((data.mReward.mType != ChallengeRewardType.COINS) ? System.Convert.ToChar(182) : System.Convert.ToChar(164)).ToString();
+			string c = ((data.mReward.mType != RewardType.Coin) ? System.Convert.ToChar(182) : System.Convert.ToChar(164)).ToString();
 			mDesc = "+" + data.mReward.mAmount + " " + c;
 			mSpriteName = spriteName;
 		}
@@ -192,9 +193,9 @@ public class Toaster : MonoBehaviour
 
 		Toaster componentInChildren = sToastPrefabInstance.GetComponent<Toaster>();
 		string text = "toast_challenge_";
-		if (data.mChallengeType == ChallengeType.Weekly)
+		if (data.mChallengeType == ChallengeType.Extra)
 		{
-			if (data.mReward.mType == ChallengeRewardType.COINS)
+			if (data.mReward.mType == RewardType.Coin)
 			{
 				text += "coin";
 				// Amounts of 1000 or more use the plural sprite, for example

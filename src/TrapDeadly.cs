@@ -43,7 +43,7 @@ public class TrapDeadly : BaseTrap
 		if(damgeApplicable)
 		{
 			// The trap is pooled even if the hit was absorbed.
-			behaviorMortal.handleAttacked(Vector2.up);
+			behaviorMortal.handleAttacked(Vector2.up, null);
 		}
 
 		if(mDestroyedOnTrigger)
