@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using Soomla.Store;
-using Boomlagoon.JSON;
 using System;
 
 /// <summary>

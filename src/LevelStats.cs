@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Soomla.Store;
-using Boomlagoon.JSON;
-using Renvofen;
 
 /// <summary>
 /// Lock state per level, stored in SecuredPlayerPrefs as name to locked flag.

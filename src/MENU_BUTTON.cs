@@ -1,0 +1,9 @@
+public enum MENU_BUTTON
+{
+	START,
+	CHARACTER,
+	ACHIEVEMENT,
+	SCORE,
+	OPTION,
+	HELP
+}

@@ -1,0 +1,7 @@
+public enum TrapType
+{
+	Mine,
+	Pillar,
+	FireBarrel,
+	Lava
+}
