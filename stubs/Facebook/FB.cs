@@ -27,12 +27,15 @@ public class FBSettings
 
 /// <summary>
 /// The user is GAME_FB_USER_ID / GAME_FB_USER_NAME (defaults below). The session, and what the user posted
-/// (achievements, score), are kept in PlayerPrefs as a device and the Graph would keep them. Callbacks run at once.
+/// (achievements, score), are kept in PlayerPrefs as a device and the Graph would keep them. Callbacks run at once;
+/// an engine reset (EngineLoop.Reset) ends the process's state, so a later Init restores the session.
 /// </summary>
 public sealed class FB
 {
 	const string SESSION_KEY = "fb.standin.scope", GRAPH_KEY = "fb.standin.graph";
 	static int sPostCount;
+
+	static FB() { EngineLoop.OnReset += () => { IsLoggedIn = false; sPostCount = 0; }; }
 
 	public static bool IsLoggedIn { get; private set; }
 	public static string AppId { get { return FBSettings.AppId; } }

@@ -18,6 +18,11 @@ public class ValuePotionManager : MonoBehaviour
 	static ValuePotionManager sInstance;
 	static readonly List<KeyValuePair<int, string>> sOpen = new List<KeyValuePair<int, string>>();
 
+	static ValuePotionManager()
+	{
+		EngineLoop.OnReset += () => { sOpen.Clear(); OnCacheInterstitial = null; OnFailToCacheInterstitial = null; OnOpenInterstitial = null; OnCloseInterstitial = null; };
+	}
+
 	void Awake()
 	{
 		if (sInstance == null) sInstance = this;

@@ -38,6 +38,8 @@ namespace Soomla.Store
 			public static bool PayNextPurchase;
 			static int sOrderCount;
 
+			static BillingStandIn() { EngineLoop.OnReset += () => { PayNextPurchase = false; sOrderCount = 0; }; }
+
 			internal static void Purchase(PurchasableVirtualItem pvi, string payload)
 			{
 				bool pay = PayNextPurchase;
@@ -60,6 +62,8 @@ namespace Soomla.Store
 	public class StoreInfo
 	{
 		internal static Dictionary<string, VirtualItem> sItems = new Dictionary<string, VirtualItem>();
+
+		static StoreInfo() { EngineLoop.OnReset += () => sItems.Clear(); }
 
 		internal static void load(IStoreAssets assets)
 		{
@@ -139,10 +143,24 @@ namespace Soomla.Store
 
 	public class StoreEvents
 	{
-		public static Action<VirtualCurrency, int, int> OnCurrencyBalanceChanged = delegate { };
-		public static Action<List<MarketItem>> OnMarketItemsRefreshFinished = delegate { };
-		public static Action<PurchasableVirtualItem, string, Dictionary<string, string>> OnMarketPurchase = delegate { };
-		public static Action<PurchasableVirtualItem> OnMarketPurchaseCancelled = delegate { };
+		public static Action<VirtualCurrency, int, int> OnCurrencyBalanceChanged;
+		public static Action<List<MarketItem>> OnMarketItemsRefreshFinished;
+		public static Action<PurchasableVirtualItem, string, Dictionary<string, string>> OnMarketPurchase;
+		public static Action<PurchasableVirtualItem> OnMarketPurchaseCancelled;
+
+		static StoreEvents()
+		{
+			clear();
+			EngineLoop.OnReset += clear;
+		}
+
+		static void clear()
+		{
+			OnCurrencyBalanceChanged = delegate { };
+			OnMarketItemsRefreshFinished = delegate { };
+			OnMarketPurchase = delegate { };
+			OnMarketPurchaseCancelled = delegate { };
+		}
 	}
 
 	/// <summary>Hidden object that delivers the billing answers on a later frame, as the market's do.</summary>
@@ -150,6 +168,8 @@ namespace Soomla.Store
 	{
 		static StoreFrameRunner sRunner;
 		static readonly List<KeyValuePair<int, Action>> sQueue = new List<KeyValuePair<int, Action>>();
+
+		static StoreFrameRunner() { EngineLoop.OnReset += () => sQueue.Clear(); }
 
 		internal static void Later(Action action)
 		{
