@@ -35,7 +35,6 @@ namespace Holoville.HOTween
 	{
 		static readonly List<ABSTweenComponent> tweens = new List<ABSTweenComponent>();
 		static HOTweenRunner runner;
-		static float lastRealTime = -1f;
 
 		public static Tweener To(object p_target, float p_duration, TweenParms p_parms)
 		{
@@ -63,14 +62,11 @@ namespace Holoville.HOTween
 
 		internal static void DoUpdate()
 		{
-			float now = Time.realtimeSinceStartup;
-			float realDelta = lastRealTime < 0f ? 0f : now - lastRealTime;
-			lastRealTime = now;
 			foreach (ABSTweenComponent t in tweens.ToArray())
 			{
 				if (t.killed) continue;
 				if (t.TargetGone) { t.Kill(); continue; }
-				t.Update(t.updateType == UpdateType.TimeScaleIndependentUpdate ? realDelta : Time.deltaTime);
+				t.Update(t.updateType == UpdateType.TimeScaleIndependentUpdate ? Time.unscaledDeltaTime : Time.deltaTime);
 			}
 		}
 	}
