@@ -53,6 +53,7 @@ public class tk2dSpriteCollectionSize
 	}
 }
 
+[RequireComponent(typeof(MeshRenderer))]
 public class tk2dBaseSprite : MonoBehaviour
 {
 	// Names set on a sprite without a collection share this table, so their ids stay comparable.
@@ -62,14 +63,13 @@ public class tk2dBaseSprite : MonoBehaviour
 	[SerializeField] int _spriteId = -1;
 	[SerializeField] Color _color = Color.white;
 	[SerializeField] Vector3 _scale = Vector3.one;
-	[SerializeField] int _sortingOrder;
 	public bool mIgnoreMaterialChange;
 
 	public tk2dSpriteCollectionData Collection { get { return collection; } set { collection = value; } }
 	public int spriteId { get { return _spriteId; } set { _spriteId = value; } }
 	public Color color { get { return _color; } set { _color = value; } }
 	public Vector3 scale { get { return _scale; } set { _scale = value; } }
-	public int SortingOrder { get { return _sortingOrder; } set { _sortingOrder = value; } }
+	public int SortingOrder { get { return renderer.sortingOrder; } set { renderer.sortingOrder = value; } }
 
 	public bool FlipX
 	{

@@ -13,25 +13,31 @@ public class tk2dFont : MonoBehaviour
 	public tk2dFontData data = new tk2dFontData();
 }
 
+[RequireComponent(typeof(MeshRenderer))]
 public class tk2dTextMesh : MonoBehaviour
 {
 	[SerializeField] string _text = "";
 	[SerializeField] Color _color = Color.white;
-	[SerializeField] int _sortingOrder;
 	public int maxChars = 16;
+	public int wordWrapWidth;
+	public float Spacing;
 	public tk2dFontData font;
 
 	public string text { get { return _text; } set { _text = value ?? ""; } }
 	public Color color { get { return _color; } set { _color = value; } }
-	public int SortingOrder { get { return _sortingOrder; } set { _sortingOrder = value; } }
+	public int SortingOrder { get { return renderer.sortingOrder; } set { renderer.sortingOrder = value; } }
 
-	// Estimated from the line count and the longest line, at half the line height per character.
+	// Estimated: half the line height per character plus Spacing, lines broken at wordWrapWidth.
 	public Bounds GetEstimatedMeshBoundsForString(string str)
 	{
-		string[] lines = (str ?? "").Split('\n');
-		int longest = 0;
-		foreach (string line in lines) longest = Math.Max(longest, line.Length);
-		float h = font != null ? font.lineHeight : 32f;
-		return new Bounds(Vector3.zero, new Vector3(longest * h * 0.5f, lines.Length * h, 0));
+		float h = font != null ? font.lineHeight : 32f, advance = Math.Max(h * 0.5f + Spacing, 0.01f);
+		int perLine = wordWrapWidth > 0 ? Math.Max(1, (int)(wordWrapWidth / advance)) : int.MaxValue;
+		int lines = 0, longest = 0;
+		foreach (string line in (str ?? "").Split('\n'))
+		{
+			lines += line.Length <= perLine ? 1 : (line.Length + perLine - 1) / perLine;
+			longest = Math.Max(longest, Math.Min(line.Length, perLine));
+		}
+		return new Bounds(Vector3.zero, new Vector3(longest * advance, lines * h, 0));
 	}
 }

@@ -56,16 +56,20 @@ public class tk2dUIToggleButton : MonoBehaviour
 	// Setting IsOn only changes the state; a click toggles it and raises OnToggle.
 	public bool IsOn { get { return isOn; } set { isOn = value; } }
 
-	void OnEnable()
+	[NonSerialized] tk2dUIItem hooked;
+
+	// Listens to uiItem (this object's item when unset); Start catches an item set after creation.
+	void Hook(tk2dUIItem item)
 	{
-		if (uiItem == null) uiItem = GetComponent<tk2dUIItem>();
-		if (uiItem != null) uiItem.OnClick += ButtonClick;
+		if (hooked == item) return;
+		if (hooked != null) hooked.OnClick -= ButtonClick;
+		hooked = item;
+		if (hooked != null) hooked.OnClick += ButtonClick;
 	}
 
-	void OnDisable()
-	{
-		if (uiItem != null) uiItem.OnClick -= ButtonClick;
-	}
+	void OnEnable() { Hook(uiItem != null ? uiItem : GetComponent<tk2dUIItem>()); }
+	void Start() { OnEnable(); }
+	void OnDisable() { Hook(null); }
 
 	void ButtonClick()
 	{
@@ -109,7 +113,7 @@ public class tk2dUIToggleButtonGroup : MonoBehaviour
 	public void AddNewToggleButtons(tk2dUIToggleButton[] newToggleBtns)
 	{
 		foreach (tk2dUIToggleButton b in toggleBtns)
-			if (b != null) { b.OnToggle -= ButtonToggle; b.isInToggleGroup = false; }
+			if (b) { b.OnToggle -= ButtonToggle; b.isInToggleGroup = false; }
 		Join(newToggleBtns);
 	}
 
@@ -120,6 +124,7 @@ public class tk2dUIToggleButtonGroup : MonoBehaviour
 		toggleBtns = btns;
 		foreach (tk2dUIToggleButton b in toggleBtns)
 		{
+			if (!b) continue;
 			b.isInToggleGroup = true;
 			b.OnToggle -= ButtonToggle;
 			b.OnToggle += ButtonToggle;
@@ -129,7 +134,7 @@ public class tk2dUIToggleButtonGroup : MonoBehaviour
 
 	void ApplySelection()
 	{
-		for (int i = 0; i < toggleBtns.Length; i++) toggleBtns[i].IsOn = i == selectedIndex;
+		for (int i = 0; i < toggleBtns.Length; i++) if (toggleBtns[i]) toggleBtns[i].IsOn = i == selectedIndex;
 	}
 
 	void ButtonToggle(tk2dUIToggleButton btn)
