@@ -129,15 +129,243 @@ namespace UnityEngine
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
         public const int AllLayers = -1;
+        const float Skin = 0.01f, Slop = 1e-4f, StepUp = 0.02f;
         public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
+        static readonly int[] s_Ignore = new int[32];
+        static Dictionary<(int, int, bool), Pair> s_Pairs = new Dictionary<(int, int, bool), Pair>();
+
+        class Shape { public Collider2D col; public Rigidbody2D rb; public bool circle, trigger; public int layer; public Vector2 c, h; }
+        class Pair { public Collider2D a, b; public bool trigger; public Vector2 point, normal; }
+
+        // Unity keeps this matrix in the project settings; the host sets it as the project had it.
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            if (ignore) { s_Ignore[layer1] |= 1 << layer2; s_Ignore[layer2] |= 1 << layer1; }
+            else { s_Ignore[layer1] &= ~(1 << layer2); s_Ignore[layer2] &= ~(1 << layer1); }
+        }
+        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => (s_Ignore[layer1] & (1 << layer2)) != 0;
+        static bool Collides(Shape a, Shape b) => (s_Ignore[a.layer] & (1 << b.layer)) == 0;
+        static bool Alive(Component c) => c && c.m_Active;
+        static bool Dynamic(Rigidbody2D rb) => !(rb is null) && !rb.isKinematic;
+
+        // The live colliders on the mask's layers; with a body list, also the live bodies and each collider's body.
+        static List<Shape> Shapes(int mask, List<Rigidbody2D> bodies = null)
+        {
+            var list = new List<Shape>();
+            var owners = new Dictionary<GameObject, Rigidbody2D>();
+            foreach (var go in Scene.Objects())
+                foreach (var comp in go.m_Components)
+                {
+                    if (comp is Rigidbody2D r && bodies != null && Alive(r)) { bodies.Add(r); owners[go] = r; }
+                    if (comp is Collider2D col && (mask & (1 << go.layer)) != 0 && Alive(col))
+                        list.Add(new Shape { col = col, circle = col is CircleCollider2D, trigger = col.isTrigger, layer = go.layer, c = col.transform.TransformPoint(col.offset), h = col.Extents() });
+                }
+            if (owners.Count > 0)
+                foreach (var s in list)
+                    for (var t = s.col.transform; t != null && s.rb is null; t = t.parent) owners.TryGetValue(t.gameObject, out s.rb);
+            return list;
+        }
 
         // One fixed step of the simulation; called by EngineLoop after FixedUpdate.
-        internal static void Simulate(float dt) { }
+        internal static void Simulate(float dt)
+        {
+            var bodies = new List<Rigidbody2D>();
+            var shapes = Shapes(AllLayers, bodies).OrderBy(s => s.rb is null).ToList();
+            var solids = shapes.Where(s => !s.trigger).ToList();
+            var normals = new Dictionary<(Collider2D, Collider2D), Vector2>();
+            foreach (var rb in bodies.OrderBy(b => !b.isKinematic))
+            {
+                var own = solids.Where(s => s.rb == (object)rb).ToList();
+                var t = rb.transform;
+                Vector2 start = t.position, pos = start;
+                if (rb.m_MoveTarget.HasValue)
+                {
+                    Shift(own, ref pos, rb.m_MoveTarget.Value - pos);
+                    if (!rb.isKinematic) Resolve(rb, own, solids, ref pos, Vector2.zero, normals);
+                }
+                else if (rb.isKinematic) Shift(own, ref pos, rb.velocity * dt);
+                else
+                {
+                    rb.velocity = (rb.velocity + (gravity * rb.gravityScale + rb.m_Force / rb.mass) * dt) / (1f + dt * rb.drag);
+                    var d = rb.velocity * dt;
+                    Shift(own, ref pos, new Vector2(d.x, 0f));
+                    Resolve(rb, own, solids, ref pos, new Vector2(d.x, 0f), normals);
+                    Shift(own, ref pos, new Vector2(0f, d.y));
+                    Resolve(rb, own, solids, ref pos, new Vector2(0f, d.y), normals);
+                }
+                rb.m_Force = Vector2.zero; rb.m_MoveTarget = null;
+                if (pos != start) t.position = new Vector3(pos.x, pos.y, t.position.z);
+            }
+            Contacts(shapes, normals);
+        }
+
+        static void Shift(List<Shape> own, ref Vector2 pos, Vector2 d)
+        {
+            pos += d;
+            foreach (var s in own) s.c += d;
+        }
+
+        // Pushes a dynamic body out of the solids it overlaps: along the axis it just moved on when that move made the
+        // overlap (stepping up ledges lower than StepUp), else along the least penetration; the velocity into the normal goes.
+        static void Resolve(Rigidbody2D rb, List<Shape> own, List<Shape> solids, ref Vector2 pos, Vector2 delta, Dictionary<(Collider2D, Collider2D), Vector2> normals)
+        {
+            foreach (var s in own)
+                foreach (var o in solids)
+                {
+                    if (o.rb == (object)rb || !Collides(s, o) || !Overlap(s, o, 0f, out var n, out var depth) || depth <= Slop) continue;
+                    if (!s.circle && !o.circle && delta != Vector2.zero)
+                    {
+                        s.c -= delta;
+                        bool before = Overlap(s, o, 0f, out _, out var d0) && d0 > Slop;
+                        s.c += delta;
+                        if (!before)
+                        {
+                            float ox = s.h.x + o.h.x - Mathf.Abs(s.c.x - o.c.x), oy = s.h.y + o.h.y - Mathf.Abs(s.c.y - o.c.y);
+                            if (delta.x != 0f && oy <= StepUp && s.c.y > o.c.y) { n = Vector2.up; depth = oy; }
+                            else if (delta.x != 0f) { n = new Vector2(-Mathf.Sign(delta.x), 0f); depth = ox; }
+                            else { n = new Vector2(0f, -Mathf.Sign(delta.y)); depth = oy; }
+                        }
+                    }
+                    Shift(own, ref pos, n * depth);
+                    normals[(s.col, o.col)] = n;
+                    var ov = !(o.rb is null) ? o.rb.velocity : Vector2.zero;
+                    float vn = Vector2.Dot(rb.velocity - ov, n);
+                    if (vn >= 0f) continue;
+                    if (Dynamic(o.rb))
+                    {
+                        float j = -vn / (1f / rb.mass + 1f / o.rb.mass);
+                        rb.velocity += n * (j / rb.mass);
+                        o.rb.velocity -= n * (j / o.rb.mass);
+                    }
+                    else rb.velocity -= n * vn;
+                }
+        }
+
+        // Pairs touching now against the last step: Enter / Stay now, Exit for pairs that parted while both colliders live on.
+        static void Contacts(List<Shape> shapes, Dictionary<(Collider2D, Collider2D), Vector2> normals)
+        {
+            var now = new Dictionary<(int, int, bool), Pair>();
+            for (int i = 0; i < shapes.Count && !(shapes[i].rb is null); i++)
+                for (int j = i + 1; j < shapes.Count; j++)
+                {
+                    Shape a = shapes[i], b = shapes[j];
+                    bool trig = a.trigger || b.trigger;
+                    if (a.rb == (object)b.rb || !Collides(a, b) || (!trig && !Dynamic(a.rb) && !Dynamic(b.rb))) continue;
+                    if (!Overlap(a, b, trig ? 0f : Skin, out var n, out var depth) || (trig && depth <= 0f)) continue;
+                    if (!trig && normals.TryGetValue((a.col, b.col), out var rn)) n = rn;
+                    else if (!trig && normals.TryGetValue((b.col, a.col), out rn)) n = -rn;
+                    if (a.col.GetInstanceID() > b.col.GetInstanceID()) { (a, b) = (b, a); n = -n; }
+                    now[(a.col.GetInstanceID(), b.col.GetInstanceID(), trig)] = new Pair { a = a.col, b = b.col, trigger = trig, normal = n, point = Point(a, b) };
+                }
+            var events = now.Select(p => (p.Value, s_Pairs.ContainsKey(p.Key) ? "Stay" : "Enter")).ToList();
+            events.AddRange(s_Pairs.Where(p => !now.ContainsKey(p.Key) && Alive(p.Value.a) && Alive(p.Value.b)).Select(p => (p.Value, "Exit")));
+            s_Pairs = now;
+            foreach (var (p, phase) in events)
+            {
+                string message = (p.trigger ? "OnTrigger" : "OnCollision") + phase + "2D";
+                Send(p, p.a, p.b, p.normal, message);
+                Send(p, p.b, p.a, -p.normal, message);
+            }
+        }
+
+        // The message goes to the collider's object and to its rigidbody's object when that is another one.
+        static void Send(Pair p, Collider2D self, Collider2D other, Vector2 normal, string message)
+        {
+            if (!Alive(self)) return;
+            var rb = self.attachedRigidbody;
+            object arg = other;
+            if (!p.trigger)
+            {
+                var orb = other.attachedRigidbody;
+                arg = new Collision2D
+                {
+                    m_Collider = other,
+                    m_Contacts = new[] { new ContactPoint2D { m_Point = p.point, m_Normal = normal, m_Collider = other, m_OtherCollider = self } },
+                    m_RelativeVelocity = (orb ? orb.velocity : Vector2.zero) - (rb ? rb.velocity : Vector2.zero)
+                };
+            }
+            self.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
+            if (rb && rb.gameObject != self.gameObject) rb.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
+        }
+
+        static Vector2 Point(Shape a, Shape b) => new Vector2(
+            (Mathf.Max(a.c.x - a.h.x, b.c.x - b.h.x) + Mathf.Min(a.c.x + a.h.x, b.c.x + b.h.x)) / 2f,
+            (Mathf.Max(a.c.y - a.h.y, b.c.y - b.h.y) + Mathf.Min(a.c.y + a.h.y, b.c.y + b.h.y)) / 2f);
+
+        // Penetration depth of a into b (negative: the gap) and the normal from b towards a; true within skin.
+        static bool Overlap(Shape a, Shape b, float skin, out Vector2 n, out float depth)
+        {
+            if (a.circle && b.circle)
+            {
+                var d = a.c - b.c; float m = d.magnitude;
+                depth = a.h.x + b.h.x - m; n = m > 1e-6f ? d / m : Vector2.up;
+            }
+            else if (a.circle || b.circle)
+            {
+                Shape c = a.circle ? a : b, box = a.circle ? b : a;
+                var p = new Vector2(Mathf.Clamp(c.c.x, box.c.x - box.h.x, box.c.x + box.h.x), Mathf.Clamp(c.c.y, box.c.y - box.h.y, box.c.y + box.h.y));
+                var d = c.c - p; float m = d.magnitude;
+                if (m > 1e-6f) { n = d / m; depth = c.h.x - m; }
+                else BoxBox(c, box, skin, out n, out depth);
+                if (!a.circle) n = -n;
+            }
+            else return BoxBox(a, b, skin, out n, out depth);
+            return depth > -skin;
+        }
+        // Corners within skin count as the top or bottom face, so flush boxes in a row carry a body without side contacts.
+        static bool BoxBox(Shape a, Shape b, float skin, out Vector2 n, out float depth)
+        {
+            float dx = a.c.x - b.c.x, dy = a.c.y - b.c.y, ox = a.h.x + b.h.x - Mathf.Abs(dx), oy = a.h.y + b.h.y - Mathf.Abs(dy);
+            if (ox < oy - Skin) { n = new Vector2(Mathf.Sign(dx), 0f); depth = ox; }
+            else { n = new Vector2(0f, Mathf.Sign(dy)); depth = oy; }
+            return Mathf.Min(ox, oy) > -skin;
+        }
+
+        // Distance along the unit ray to the shape's surface; a ray starting inside hits at 0 facing back.
+        static bool Ray(Shape s, Vector2 o, Vector2 d, out float t, out Vector2 n)
+        {
+            t = 0f; n = -d;
+            if (s.circle)
+            {
+                var m = o - s.c; float r = s.h.x, b = Vector2.Dot(m, d), c = Vector2.Dot(m, m) - r * r;
+                if (c <= 0f) return true;
+                float disc = b * b - c;
+                if (b > 0f || disc < 0f) return false;
+                t = -b - Mathf.Sqrt(disc); n = (o + d * t - s.c) / r;
+                return true;
+            }
+            float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
+            for (int i = 0; i < 2; i++)
+            {
+                float oi = i == 0 ? o.x : o.y, di = i == 0 ? d.x : d.y, c = i == 0 ? s.c.x : s.c.y, h = i == 0 ? s.h.x : s.h.y;
+                if (Mathf.Abs(di) < 1e-9f) { if (oi < c - h || oi > c + h) return false; continue; }
+                float t1 = (c - h - oi) / di, t2 = (c + h - oi) / di;
+                if (t1 > t2) (t1, t2) = (t2, t1);
+                if (t1 > tmin) { tmin = t1; n = i == 0 ? new Vector2(-Mathf.Sign(di), 0f) : new Vector2(0f, -Mathf.Sign(di)); }
+                tmax = Mathf.Min(tmax, t2);
+            }
+            if (tmin > tmax || tmax < 0f) return false;
+            if (tmin < 0f) { n = -d; return true; }
+            t = tmin;
+            return true;
+        }
 
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) =>
             RaycastAll(origin, direction, distance, layerMask).FirstOrDefault();
-        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) => new RaycastHit2D[0];
-        public static Collider2D[] OverlapAreaAll(Vector2 pointA, Vector2 pointB, int layerMask = DefaultRaycastLayers) => new Collider2D[0];
-        public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers) => new Collider2D[0];
+        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+        {
+            var d = direction.normalized;
+            var hits = new List<RaycastHit2D>();
+            foreach (var s in Shapes(layerMask))
+                if (Ray(s, origin, d, out var t, out var n) && t <= distance)
+                    hits.Add(new RaycastHit2D { m_Collider = s.col, m_Point = origin + d * t, m_Normal = n, m_Distance = t, m_Fraction = float.IsInfinity(distance) || distance <= 0f ? 0f : t / distance });
+            return hits.OrderBy(h => h.m_Distance).ToArray();
+        }
+        public static Collider2D[] OverlapAreaAll(Vector2 pointA, Vector2 pointB, int layerMask = DefaultRaycastLayers) =>
+            Overlapping(new Shape { c = (pointA + pointB) / 2f, h = new Vector2(Mathf.Abs(pointB.x - pointA.x), Mathf.Abs(pointB.y - pointA.y)) / 2f }, layerMask);
+        public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers) =>
+            Overlapping(new Shape { c = point, h = new Vector2(radius, radius), circle = true }, layerMask);
+        static Collider2D[] Overlapping(Shape q, int mask) =>
+            Shapes(mask).Where(s => Overlap(s, q, 0f, out _, out var depth) && depth >= 0f).Select(s => s.col).ToArray();
     }
 }
