@@ -23,7 +23,7 @@ public class ChangeNameDialog : MonoBehaviour
 	/// </summary>
 	void OnEnable()
 	{
-		if(Instance)
+		if(Instance && Instance != this)
 		{
 			Destroy(this.gameObject);
 			return;

@@ -378,7 +378,7 @@ public class LevelSelectionController : BaseController
 		}
 		
 		talvirioButtonSlideIn(false);
-		backButtonSlideIn();
+		backButtonSlideIn(true);
 		
 		if(mLockedMessageSlideIn)
 		{
@@ -399,7 +399,7 @@ public class LevelSelectionController : BaseController
 		SlideRelativeTo(mStartButtonTransform, new Vector2(0, -250), mCore.mSlideInDuration, 0f, mCore.mEaseType);
 		
 		talvirioButtonSlideOut(false);
-		backButtonSlideOut();
+		backButtonSlideOut(true);
 	}
 	
 	private void checkUnlockStatus()

@@ -182,6 +182,7 @@ public class MainMenuController : BaseController {
 			}
 			else {
 				Debug.Log("Login FAILED!");
+				mIsEnabled = true;
 				yield break;
 			}
 		}
