@@ -13,7 +13,7 @@ static class Program
 	static int Main(string[] args)
 	{
 		string server = "http://127.0.0.1:8080/";
-		float settle = 2.5f;
+		float settle = 4f;
 		for (int i = 0; i + 1 < args.Length; i++)
 		{
 			if (args[i] == "--server") server = args[++i];

@@ -40,29 +40,32 @@ public static partial class Scenes
 		return go;
 	}
 
-	// The objects that keep themselves across scenes (each later copy removes itself), with the server addresses.
+	// The objects that keep themselves across scenes, with the server addresses. A scene after the first
+	// brings only those not kept yet (a copy would remove itself) and its own HTTPDownload, which hands
+	// its camera to the kept one.
 	static GameObject[] Services(GameObject camera)
 	{
 		string query = ServerUrl + "lrgleaderboard/query.php";
 		var roots = new List<GameObject>();
-		GameObject One<T>(Action<T> set = null) where T : Component
+		GameObject One<T>(bool kept, Action<T> set = null) where T : Component
 		{
+			if (kept) return null;
 			var go = Root(typeof(T).Name);
 			var c = Fill(go.AddComponent<T>());
 			set?.Invoke(c);
 			roots.Add(go);
 			return go;
 		}
-		One<SELDELOR.GlobalSettingsQuery>(q => q.ServerURL = query);
-		One<SELDELOR.LeaderboardQuery>(q => q.ServerURL = query);
-		One<SELDELOR.ChallengesQuery>(q => q.ServerURL = query);
-		One<SSOQuery>(q => q.mServerURL = ServerUrl + "rl3/sso");
-		One<HTTPDownload>(h => { h.httpDataPathUrl = ServerUrl + "data/"; h.mCamera = camera.GetComponent<tk2dCamera>(); });
-		var dalde = One<DaldeTec.Manager>();
-		Fill(Go("ValuePotionManager", dalde.transform).AddComponent<ValuePotionManager>());
-		One<AdsManager>();
-		One<SELDELOR.Store.StoreManager>();
-		One<Social.SocialManager>();
+		One<SELDELOR.GlobalSettingsQuery>(SELDELOR.GlobalSettingsQuery.Instance, q => q.ServerURL = query);
+		One<SELDELOR.LeaderboardQuery>(SELDELOR.LeaderboardQuery.Instance, q => q.ServerURL = query);
+		One<SELDELOR.ChallengesQuery>(SELDELOR.ChallengesQuery.Instance, q => q.ServerURL = query);
+		One<SSOQuery>(SSOQuery.Instance, q => q.mServerURL = ServerUrl + "rl3/sso");
+		One<HTTPDownload>(false, h => { h.httpDataPathUrl = ServerUrl + "data/"; h.mCamera = camera.GetComponent<tk2dCamera>(); });
+		var dalde = One<DaldeTec.Manager>(DaldeTec.Manager.Instance);
+		if (dalde != null) Fill(Go("ValuePotionManager", dalde.transform).AddComponent<ValuePotionManager>());
+		One<AdsManager>(AdsManager.instance);
+		One<SELDELOR.Store.StoreManager>(SELDELOR.Store.StoreManager.instance);
+		One<Social.SocialManager>(Social.SocialManager.Instance);
 		return roots.ToArray();
 	}
 
@@ -177,9 +180,13 @@ public static partial class Scenes
 		l10n.mIgnoreList = ui.GetComponentsInChildren<tk2dTextMesh>(true).Where(t => t.text == "").ToList();
 		foreach (var c in ui.GetComponentsInChildren<MonoBehaviour>(true)) if (c.GetType().Assembly == typeof(CoreController).Assembly) Fill(c);
 
+		// The core starts after the screens (the project's script order): HomeMenuController's Start hides
+		// the home screen, which the core's Start then opens.
+		m.Core.enabled = false;
 		Wake(cam);
 		Wake(services);
 		Wake(ui);
+		m.Core.enabled = true;
 	}
 
 	static T Controller<T>(GameObject core, string placement, string view) where T : BaseController
@@ -301,7 +308,7 @@ public static partial class Scenes
 
 		var info = c.mInfoMessage = Go("InfoMessage", t);
 		c.mInfoTransparentOverlay = Sprite(info.transform, "TransparentOverlay", "black");
-		Button(info.transform, "TapToClose", c, "onCharacterInfoBack").transform.SetSiblingIndex(1);
+		Button(info.transform, "TapToClose", c, "onCharacterInfoBack");
 		c.mInfoBGTransform = Sprite(info.transform, "Background", "character info background").transform;
 		c.mInfoSprite = Sprite(info.transform, "InfoSprite", null, -250, 0);
 		var anim = Sprite(info.transform, "InfoAnimation", null, -250, 0);
@@ -436,6 +443,8 @@ public static partial class Scenes
 		tu.mTitle = Text(panel, "Title", "UIHelp", 0, 250);
 		tu.mFrame = Sprite<tk2dSlicedSprite>(panel, "Frame", "tutorial frame");
 		tu.mPageBase = Sprite(tu.mFrame.transform, "PageBase", "tutorial page base", 0, -200);
+		tu.mPageList = new List<tk2dSprite>();
+		tu.mTextList = new List<GameObject>();
 		for (int i = 0; i < 5; i++)
 		{
 			tu.mPageList.Add(Sprite(tu.mPageBase.transform, "PageDot" + i, null, -80 + i * 40, 0));
@@ -492,13 +501,15 @@ public static partial class Scenes
 	{
 		var s = m.Score; var panel = Go("ScorePanel", s.transform).transform;
 		s.mTitle = Text(panel, "Title", "UIScore", 0, 250);
-		s.mContent = Go("Content", s.transform);
+		s.mContent = Go("Content", panel);
 		var tabs = Go("Tabs", s.mContent.transform, 0, 190);
 		s.mToggleGroup = tabs.AddComponent<tk2dUIToggleButtonGroup>();
 		s.mToggleGroup.sendMessageTarget = s.gameObject;
 		s.mToggleGroup.SendMessageOnChangeMethodName = "LeaderboardChanged";
 		string[] names = { "UIGlobal", "UIWeekly", "UIFriends", "UILocal" };
 		var toggles = new List<tk2dUIToggleButton>();
+		s.mToggleButtonLabelList = new List<tk2dTextMesh>();
+		s.mPageList = new List<tk2dSprite>();
 		for (int i = 0; i < names.Length; i++)
 		{
 			var tab = Go("Tab" + i, tabs.transform, -300 + i * 200, 0);
