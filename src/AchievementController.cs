@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Social;
+using FBWrapper = Social.FBWrapper;
 
 /// <summary>
 /// Menu with two tabs, achievements and statistics. Both tabs share one scroll area and swap its

@@ -18,9 +18,8 @@ public static class LoadingScreen
 		public IEnumerator load(string level, Action onLoaded)
 		{
 			Toaster.notifyCameraChanged(true);
-			Application.LoadLevel(level);
 			// The new scene's objects wake during the load; the action runs on the frame after.
-			yield return null;
+			yield return Application.LoadLevelAsync(level);
 
 			Toaster.notifyCameraChanged(false);
 			if(onLoaded != null)
