@@ -1,7 +1,8 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using SELDELOR.Social;
+using Social;
+using FBWrapper = Social.FBWrapper;
 
 /// <summary>
 /// Menu with two tabs, achievements and statistics. Both tabs share one scroll area and swap its
