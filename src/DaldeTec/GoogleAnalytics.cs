@@ -7,13 +7,10 @@ namespace DaldeTec
 {
 	/// <summary>
 	/// Sends Measurement Protocol hits (sessions, screen views, events) to every profile ID in the
-	/// Settings asset, under one client ID kept in PlayerPrefs. The settings hold no address, so
-	/// hits go to CollectUrl (the host points it at its collector).
+	/// Settings asset, under one client ID kept in PlayerPrefs, to the settings' collect address.
 	/// </summary>
 	public class GoogleAnalytics
 	{
-		public static string CollectUrl = "http://www.google-analytics.com/collect";
-
 		public static GoogleAnalytics Instance { get; private set; }
 
 		private MonoBehaviour mOwner;
@@ -68,14 +65,14 @@ namespace DaldeTec
 		/// </summary>
 		private void send(string hit, bool async)
 		{
-			if(mSettings == null || mSettings.mProfileIDs == null)
+			if(mSettings == null || mSettings.mProfileIDs == null || string.IsNullOrEmpty(mSettings.mCollectUrl))
 				return;
 
 			foreach(string profileId in mSettings.mProfileIDs)
 			{
 				string body = "v=1&tid=" + esc(profileId) + "&cid=" + mClientId
 					+ "&an=" + esc(mSettings.mAppName) + "&" + hit;
-				WWW www = new WWW(CollectUrl, Encoding.UTF8.GetBytes(body));
+				WWW www = new WWW(mSettings.mCollectUrl, Encoding.UTF8.GetBytes(body));
 				if(async && mOwner != null)
 				{
 					mOwner.StartCoroutine(wait(www));

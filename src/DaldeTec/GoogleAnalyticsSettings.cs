@@ -10,5 +10,6 @@ namespace DaldeTec
 	{
 		public string mAppName;
 		public string[] mProfileIDs;
+		public string mCollectUrl;
 	}
 }

@@ -19,13 +19,14 @@ namespace UnityEngine
         public string url { get; }
 
         public WWW(string url) : this(url, null) { }
-        public WWW(string url, byte[] postData)
+        public WWW(string url, byte[] postData) : this(url, postData, null) { }
+        public WWW(string url, byte[] postData, System.Collections.Generic.Dictionary<string, string> headers)
         {
             this.url = url;
-            Task.Run(() => Send(postData));
+            Task.Run(() => Send(postData, headers));
         }
 
-        async Task Send(byte[] postData)
+        async Task Send(byte[] postData, System.Collections.Generic.Dictionary<string, string> headers)
         {
             try
             {
@@ -35,6 +36,10 @@ namespace UnityEngine
                     req.Content = new ByteArrayContent(postData);
                     req.Content.Headers.TryAddWithoutValidation("Content-Type", "application/x-www-form-urlencoded");
                 }
+                if (headers != null)
+                    foreach (var h in headers)
+                        if (h.Key == "Content-Type" && req.Content != null) { req.Content.Headers.Remove(h.Key); req.Content.Headers.TryAddWithoutValidation(h.Key, h.Value); }
+                        else req.Headers.TryAddWithoutValidation(h.Key, h.Value);
                 using var resp = await s_Client.SendAsync(req, m_Cancel.Token);
                 m_Bytes = await resp.Content.ReadAsByteArrayAsync(m_Cancel.Token);
                 if (!resp.IsSuccessStatusCode) m_Error = (int)resp.StatusCode + " " + resp.ReasonPhrase;
