@@ -32,8 +32,13 @@ static class Program
 	static void Main(string[] args)
 	{
 		int port = 8080;
-		for (int i = 0; i + 1 < args.Length; i++) if (args[i] == "--port") port = int.Parse(args[i + 1]);
-		Data = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json"))).AsObject();
+		string dataFile = Path.Combine(AppContext.BaseDirectory, "data.json");
+		for (int i = 0; i + 1 < args.Length; i++)
+		{
+			if (args[i] == "--port") port = int.Parse(args[i + 1]);
+			if (args[i] == "--data") dataFile = args[i + 1];
+		}
+		Data = JsonNode.Parse(File.ReadAllText(dataFile)).AsObject();
 		DataDir = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "data"));
 		foreach (JsonObject p in Data["players"].AsArray())
 		{

@@ -10,29 +10,16 @@ using Xunit;
 // Saves through PlayerPrefs and MiniJSON, read back after a restart, and the update gate's version order.
 public class BaseTests
 {
-	static void Fresh()
-	{
-		Environment.SetEnvironmentVariable("GAME_PLAYERPREFS", Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json"));
-		EngineLoop.Reset();
-	}
-
-	// Quitting writes the prefs as Unity does; the reset reads them back from the file.
-	static void Restart()
-	{
-		Application.Quit();
-		EngineLoop.Reset();
-	}
-
 	[Fact]
 	public void LocalLeaderboard_KeepsTopScoresPerLevelAcrossRestart()
 	{
-		Fresh();
+		TestEnv.Fresh();
 		var board = new LocalLeaderboard(3);
 		Assert.True(board.shouldCreateNewJson());
 		foreach (int score in new[] { 50, 90, 70, 60 }) board.AddNewScore("DestroyedTown", score, "p" + score);
 		board.AddNewScore("DestroyedCity", 10, "c");
 		board.Save();
-		Restart();
+		TestEnv.Restart();
 
 		board = new LocalLeaderboard(3);
 		Assert.False(board.shouldCreateNewJson());
@@ -46,7 +33,7 @@ public class BaseTests
 	[Fact]
 	public void LocalLeaderboard_UnreadableSaveIsOutdated()
 	{
-		Fresh();
+		TestEnv.Fresh();
 		PlayerPrefs.SetString("SELDELOR.LocalLeaderboard", "[1,2");
 		var board = new LocalLeaderboard(3);
 		Assert.True(board.shouldCreateNewJson());
@@ -56,7 +43,7 @@ public class BaseTests
 	[Fact]
 	public void FirstTimeManager_HintIsFirstTimeOnlyUntilMarked()
 	{
-		Fresh();
+		TestEnv.Fresh();
 		var first = new FirstTimeManager();
 		Assert.True(first.isFirstTime("TrapSeen"));
 		first.mark("TrapSeen");
@@ -84,7 +71,7 @@ public class BaseTests
 	[Fact]
 	public void GlobalSettingsQuery_ServesCacheWhenServerHasNothingNewer()
 	{
-		Fresh();
+		TestEnv.Fresh();
 		var listener = new HttpListener();
 		var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
 		probe.Start();
@@ -114,7 +101,7 @@ public class BaseTests
 			var query = new GameObject("query").AddComponent<SELDELOR.GlobalSettingsQuery>();
 			query.ServerURL = "http://127.0.0.1:" + port + "/lrgleaderboard/query.php";
 			Run(query, new SELDELOR.QueryResult());
-			Restart();
+			TestEnv.Restart();
 
 			query = new GameObject("query").AddComponent<SELDELOR.GlobalSettingsQuery>();
 			query.ServerURL = "http://127.0.0.1:" + port + "/lrgleaderboard/query.php";
