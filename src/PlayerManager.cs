@@ -34,8 +34,8 @@ public class PlayerManager
         }
     }
 
-    public int coin { get { return 99998888; } }
-    public int gem { get { return 99998888; } }
+    public int coin { get { return Soomla.Store.StoreInventory.GetItemBalance(mCoinId); } }
+    public int gem { get { return Soomla.Store.StoreInventory.GetItemBalance(mGemId); } }
 
     /// <summary>
     /// Without a store, the ids stay null and every add and minus call below does nothing.

@@ -1,14 +1,9 @@
 using System;
-using System.Collections;
-using System.IO;
-using System.Net;
-using System.Text;
-using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
 // Saves through PlayerPrefs and MiniJSON, read back after a restart, and the update gate's version order.
-public class BaseTests
+public class BaseTests : GameTest
 {
 	[Fact]
 	public void LocalLeaderboard_KeepsTopScoresPerLevelAcrossRestart()
@@ -67,70 +62,40 @@ public class BaseTests
 		Assert.Equal(-1, StringUtils.alphaNumericCompare(null, "1.0"));
 	}
 
-	// The cached settings come back from SecuredPlayerPrefs, numbers as double, when the server reports no newer version.
+	// The device settings go to PlayerPrefs as one JSON string and come back on the next start: music off
+	// (AudioController then plays none), the selections, and the last share time to the tick.
 	[Fact]
-	public void GlobalSettingsQuery_ServesCacheWhenServerHasNothingNewer()
+	public void GlobalSettings_SavedAndReadBackAfterRestart()
 	{
-		TestEnv.Fresh();
-		var listener = new HttpListener();
-		var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-		listener.Start();
-		var bodies = new System.Collections.Generic.List<string>();
-		Task.Run(() =>
-		{
-			while (listener.IsListening)
-			{
-				HttpListenerContext ctx;
-				try { ctx = listener.GetContext(); } catch (HttpListenerException) { return; }
-				string body = new StreamReader(ctx.Request.InputStream).ReadToEnd();
-				lock (bodies) bodies.Add(body);
-				string reply = body.Contains("\"version\":0")
-					? "{\"status\":\"SUCCESS\",\"result\":{\"version\":4,\"StartGameAdsInterval\":2,\"MinPlayableVersion\":\"1.10\"}}"
-					: "{\"status\":\"SUCCESS\",\"result\":null}";
-				byte[] bytes = Encoding.UTF8.GetBytes(reply);
-				ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
-				ctx.Response.Close();
-			}
-		});
-		try
-		{
-			var query = new GameObject("query").AddComponent<SELDELOR.GlobalSettingsQuery>();
-			query.ServerURL = "http://127.0.0.1:" + port + "/lrgleaderboard/query.php";
-			Run(query, new SELDELOR.QueryResult());
-			TestEnv.Restart();
+		GameScene.Fresh();
+		Assert.True(GlobalSettings.instance.mSound);
+		Assert.Equal("DestroyedTown", GlobalSettings.instance.mLevelSelected);
+		var shared = new DateTime(2026, 3, 4, 5, 6, 7, DateTimeKind.Local).AddTicks(1234567);
+		GlobalSettings.instance.mCharacterSelected = "Kulat";
+		GlobalSettings.instance.mLevelSelected = "DestroyedCity";
+		GlobalSettings.instance.mLastFBShareDateTime = shared;
+		var audio = Audio();
+		audio.PlayMusic();
+		Assert.True(audio.mBGMusic.isPlaying);
+		audio.SetMusicOn(false);
+		GameScene.Restart();
 
-			query = new GameObject("query").AddComponent<SELDELOR.GlobalSettingsQuery>();
-			query.ServerURL = "http://127.0.0.1:" + port + "/lrgleaderboard/query.php";
-			var result = Run(query, new SELDELOR.QueryResult());
-			Assert.True(result.success);
-			var settings = (Hashtable)result.jsonResponse;
-			Assert.Equal(2.0, (double)settings["StartGameAdsInterval"]);
-			Assert.Equal("1.10", settings["MinPlayableVersion"]);
-			Assert.False(settings.ContainsKey("version"));
-			Assert.Contains("\"version\":4", bodies[1]);
-		}
-		finally { listener.Stop(); }
+		var settings = GlobalSettings.instance;
+		Assert.False(settings.mSound);
+		Assert.Equal("Kulat", settings.mCharacterSelected);
+		Assert.Equal("DestroyedCity", settings.mLevelSelected);
+		Assert.Equal(shared, settings.mLastFBShareDateTime);
+		audio = Audio();
+		audio.PlayMusic();
+		Assert.False(audio.mBGMusic.isPlaying);
 	}
 
-	static SELDELOR.QueryResult Run(SELDELOR.GlobalSettingsQuery query, SELDELOR.QueryResult result)
+	static AudioController Audio()
 	{
-		bool done = false;
-		query.StartCoroutine(Wait(query.getGlobalSettings("game", result), () => done = true));
-		for (int i = 0; i < 500 && !done; i++)
-		{
-			EngineLoop.Step(0.02f);
-			System.Threading.Thread.Sleep(10);
-		}
-		return result;
-	}
-
-	static IEnumerator Wait(IEnumerator routine, Action done)
-	{
-		yield return routine;
-		done();
+		var audio = GameScene.Part<AudioController>(null, "Audio");
+		audio.mBGMusic = audio.gameObject.AddComponent<AudioSource>();
+		audio.mBGMusic.clip = new AudioClip();
+		audio.mBGMusic.loop = true;
+		return audio;
 	}
 }
