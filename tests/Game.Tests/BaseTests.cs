@@ -67,7 +67,7 @@ public class BaseTests : GameTest
 	[Fact]
 	public void GlobalSettings_SavedAndReadBackAfterRestart()
 	{
-		GameScene.Fresh();
+		TestEnv.Fresh();
 		Assert.True(GlobalSettings.instance.mSound);
 		Assert.Equal("DestroyedTown", GlobalSettings.instance.mLevelSelected);
 		var shared = new DateTime(2026, 3, 4, 5, 6, 7, DateTimeKind.Local).AddTicks(1234567);
@@ -78,7 +78,7 @@ public class BaseTests : GameTest
 		audio.PlayMusic();
 		Assert.True(audio.mBGMusic.isPlaying);
 		audio.SetMusicOn(false);
-		GameScene.Restart();
+		TestEnv.Restart();
 
 		var settings = GlobalSettings.instance;
 		Assert.False(settings.mSound);

@@ -22,7 +22,7 @@ public class ServiceTests : GameTest
 	[Fact]
 	public void GlobalSettings_ComeFromTheServerThenFromTheCacheWhileCurrent()
 	{
-		GameScene.Fresh();
+		TestEnv.Fresh();
 		var social = GameScene.Social();
 		Assert.True(GameScene.Until(() => GlobalSettings.instance.globalSettingsFromQuery != null));
 		Assert.Equal("1.0", GlobalSettings.instance.minPlayableVersion);
@@ -30,7 +30,7 @@ public class ServiceTests : GameTest
 		Assert.Equal(5000.0, GlobalSettings.instance.globalSettingsFromQuery["CharAmanUnlockPrice"]);
 		Assert.False(GlobalSettings.instance.globalSettingsFromQuery.ContainsKey("version"));
 
-		GameScene.Restart();
+		TestEnv.Restart();
 		social = GameScene.Social();
 		Assert.Null(GlobalSettings.instance.minPlayableVersion);
 		Assert.True(GameScene.Until(() => GlobalSettings.instance.globalSettingsFromQuery != null));
@@ -45,7 +45,7 @@ public class ServiceTests : GameTest
 	[Fact]
 	public void FacebookLogin_RegistersWithTheServerAndSetsTheChallenges()
 	{
-		GameScene.Fresh();
+		TestEnv.Fresh();
 		var social = LoggedIn();
 		var known = new SELDELOR.QueryResult();
 		Assert.True(GameScene.Run(social, SELDELOR.LeaderboardQuery.Instance.isRegistered(social.UserId, known)));
@@ -65,7 +65,7 @@ public class ServiceTests : GameTest
 	[Fact]
 	public void Leaderboard_SubmittedScoreIsRankedOnTheGlobalBoard()
 	{
-		GameScene.Fresh();
+		TestEnv.Fresh();
 		var social = LoggedIn();
 		var res = new Social.FBWrapper.FBRequestResult();
 		Assert.True(GameScene.Run(social, social.SubmitScore("DestroyedTown", 5000, res)));
@@ -86,7 +86,7 @@ public class ServiceTests : GameTest
 	[Fact]
 	public void PartnerSignIn_FailsWithTheServersMessageAndPassesForTheAccount()
 	{
-		GameScene.Fresh();
+		TestEnv.Fresh();
 		GameScene.Analytics();
 		GameScene.Progress();
 		var screen = GameScene.PartnerLogin(GameScene.Core());
@@ -127,7 +127,7 @@ public class ServiceTests : GameTest
 	[Fact]
 	public void Analytics_SessionAndScreenViewsReachTheCollector()
 	{
-		GameScene.Fresh();
+		TestEnv.Fresh();
 		GameScene.Analytics();
 		string cid = PlayerPrefs.GetString("GAClientId");
 		var screen = GameScene.PartnerLogin(GameScene.Core());
@@ -155,7 +155,7 @@ public class ServiceTests : GameTest
 	[Fact]
 	public void Ads_StartGameInterstitialEveryThirdStartOpensAndCloses()
 	{
-		GameScene.Fresh();
+		TestEnv.Fresh();
 		var ads = GameScene.Make<AdsManager>("AdsManager");
 		EngineLoop.Step(1f / 30);
 		var data = ads.mAdsDataDictionary[ads.mStartGamePlacement];

@@ -49,7 +49,7 @@ public class StoreTests : GameTest
 	[Fact]
 	public void Wallet_StartingGemsOnceCoinsAddedAndTakenTooFewRefused()
 	{
-		GameScene.Fresh();
+		TestEnv.Fresh();
 		var store = GameScene.Store();
 		string coinId = store.getCurrencyIdByName("coin"), gemId = store.getCurrencyIdByName("gem");
 		var wallet = PlayerManager.instance;
@@ -64,7 +64,7 @@ public class StoreTests : GameTest
 		Assert.Equal(180, Soomla.Store.StoreInventory.GetItemBalance(coinId));
 		Assert.Equal(3, Soomla.Store.StoreInventory.GetItemBalance(gemId));
 
-		GameScene.Restart();
+		TestEnv.Restart();
 		GameScene.Store();
 		Assert.Equal(180, PlayerManager.instance.coin);
 		Assert.Equal(3, PlayerManager.instance.gem);
@@ -75,7 +75,7 @@ public class StoreTests : GameTest
 	[Fact]
 	public void MarketPurchase_UnpaidIsCancelledPaidGivesThePack()
 	{
-		GameScene.Fresh();
+		TestEnv.Fresh();
 		GameScene.Analytics();
 		GameScene.Progress();
 		GameScene.Store();

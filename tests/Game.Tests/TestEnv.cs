@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 
 // A fresh engine with its own PlayerPrefs file, and stubs/Server on a free loopback port.
@@ -12,6 +13,7 @@ public static class TestEnv
 	{
 		Environment.SetEnvironmentVariable("GAME_PLAYERPREFS", Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json"));
 		EngineLoop.Reset();
+		NewProcess();
 	}
 
 	// Quitting writes the prefs as Unity does; the reset reads them back from the file.
@@ -19,6 +21,18 @@ public static class TestEnv
 	{
 		Application.Quit();
 		EngineLoop.Reset();
+		NewProcess();
+	}
+
+	// A new process: the game's plain (non-engine) singletons start over.
+	static void NewProcess()
+	{
+		foreach (var t in typeof(GlobalSettings).Assembly.GetTypes())
+		{
+			if (t.IsValueType || t.ContainsGenericParameters || typeof(UnityEngine.Object).IsAssignableFrom(t)) continue;
+			foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+				if (f.FieldType == t && !f.IsInitOnly && !f.IsLiteral) f.SetValue(null, null);
+		}
 	}
 
 	// The shared server (started once); its base URL ends with '/'.

@@ -7,23 +7,6 @@ using UnityEngine;
 // the inspector values the code reads set before Awake; the server addresses point at stubs/Server.
 public static class GameScene
 {
-	// A fresh engine and PlayerPrefs file, as a first start.
-	public static void Fresh() { TestEnv.Fresh(); NewProcess(); }
-
-	// Quit and start again on the same PlayerPrefs file.
-	public static void Restart() { TestEnv.Restart(); NewProcess(); }
-
-	// A new process: the game's plain (non-engine) singletons start over.
-	static void NewProcess()
-	{
-		foreach (var t in typeof(GlobalSettings).Assembly.GetTypes())
-		{
-			if (t.IsValueType || t.ContainsGenericParameters || typeof(UnityEngine.Object).IsAssignableFrom(t)) continue;
-			foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-				if (f.FieldType == t && !f.IsInitOnly && !f.IsLiteral) f.SetValue(null, null);
-		}
-	}
-
 	public static T Make<T>(string name, Action<T> set = null, Transform parent = null) where T : Component
 	{
 		var go = new GameObject(name);

@@ -35,7 +35,7 @@ public class UiTests : GameTest
 	[Fact]
 	public void Toaster_QueuedToastsShowInTurnThenTheToasterGoes()
 	{
-		GameScene.Fresh();
+		TestEnv.Fresh();
 		RegisterToasterPrefab();
 		GameScene.Part<tk2dCamera>(null, "UICamera").gameObject.AddComponent<Camera>();
 		Time.timeScale = 0f;
@@ -70,7 +70,7 @@ public class UiTests : GameTest
 	[Fact]
 	public void ProgressHandler_ShowsSpinsAndHides()
 	{
-		GameScene.Fresh();
+		TestEnv.Fresh();
 		var progress = GameScene.Progress();
 		var overlay = progress.mBlackOverlay;
 		var icon = progress.mProgressIcon;
@@ -104,7 +104,7 @@ public class UiTests : GameTest
 	[Fact]
 	public void Screen_SlidesInEnablesInputSlidesOutAndCallsBack()
 	{
-		GameScene.Fresh();
+		TestEnv.Fresh();
 		GameScene.Analytics();
 		var screen = GameScene.PartnerLogin(GameScene.Core());
 		var panel = screen.mTalvirioFenroRiaLoginGO;
