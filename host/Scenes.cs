@@ -17,7 +17,6 @@ public static partial class Scenes
 	public static void Register(string serverUrl)
 	{
 		ServerUrl = serverUrl.EndsWith("/") ? serverUrl : serverUrl + "/";
-		DaldeTec.GoogleAnalytics.CollectUrl = ServerUrl + "collect";
 		EngineLoop.RegisterScene("splash", Splash);
 		EngineLoop.RegisterScene("main_menu", MainMenu);
 		RegisterGameplay();
@@ -61,6 +60,7 @@ public static partial class Scenes
 		One<SELDELOR.ChallengesQuery>(SELDELOR.ChallengesQuery.Instance, q => q.ServerURL = query);
 		One<SSOQuery>(SSOQuery.Instance, q => q.mServerURL = ServerUrl + "rl3/sso");
 		One<HTTPDownload>(false, h => { h.httpDataPathUrl = ServerUrl + "data/"; h.mCamera = camera.GetComponent<tk2dCamera>(); });
+		if (!DaldeTec.Manager.Instance) DaldeTec.Settings.Instance.mGASettings.mCollectUrl = ServerUrl + "collect";
 		var dalde = One<DaldeTec.Manager>(DaldeTec.Manager.Instance);
 		if (dalde != null) Fill(Go("ValuePotionManager", dalde.transform).AddComponent<ValuePotionManager>());
 		One<AdsManager>(AdsManager.instance);
