@@ -298,6 +298,7 @@ public static partial class Scenes
 		c.mCharSelectButton = Button(menu.transform, "SelectButton", c, "onCharSelectButtonClicked", "UISelect", 0, -240).gameObject;
 		c.mStartButtonTransform = c.mCharSelectButton.transform;
 		c.mCharUnlockButton = Button(menu.transform, "UnlockButton", c, "onCharUnlockButtonClicked", "UIUnlock", 0, -240).gameObject;
+		Button(menu.transform, "PartnerLoginButton", c, "promptTalvirioFenroRiaLogin", "UILogin", 400, 180);
 
 		c.mPurchaseMessage = Go("PurchaseMessage", t, 0, -600);
 		Sprite(c.mPurchaseMessage.transform, "Frame", "popup frame");
@@ -541,14 +542,16 @@ public static partial class Scenes
 		var a = m.Achievements; var panel = Go("AchievementPanel", a.transform).transform;
 		a.mTitle = Text(panel, "Title", "", 0, 250);
 		a.mBackground = Sprite(panel, "Background", "achievement background").gameObject;
-		a.mNextTabButton = Button(panel, "NextTab", a, "NextTabButtonClicked", "UINext", 300, 250);
-		a.mPrevTabButton = Button(panel, "PrevTab", a, "PrevTabButtonClicked", "UIPrev", -300, 250);
+		a.mNextTabButton = Button(panel, "NextTab", a, "NextTabButton", "UINext", 300, 250);
+		a.mPrevTabButton = Button(panel, "PrevTab", a, "PrevTabButton", "UIPrev", -300, 250);
 		a.mFBButton = SlicedButton(panel, "FBButton", a, "FBLoginButtonClicked", null, 0, 0);
 		a.mFBButtonImage = a.mFBButton.GetComponentInChildren<tk2dSlicedSprite>(true);
 		var area = Go("ScrollArea", panel, 0, 150);
 		a.mScrollArea = area.AddComponent<tk2dUIScrollableArea>();
 		a.mScrollArea.contentContainer = Go("Content", area.transform);
 		a.mScrollArea.VisibleAreaLength = 400;
+		a.mScrollArea.sendMessageTarget = a.gameObject;
+		a.mScrollArea.SendMessageOnScrollMethodName = "OnScroll";
 		a.mAchievementContainerSizer = Go("Achievements", a.mScrollArea.contentContainer.transform).AddComponent<tk2dUILayoutContainerSizer>();
 		a.mStatsContainerSizer = Go("Stats", a.mScrollArea.contentContainer.transform).AddComponent<tk2dUILayoutContainerSizer>();
 		a.mScrollBar = Go("ScrollBar", panel, 480, 0);
