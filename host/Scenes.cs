@@ -685,8 +685,8 @@ public static partial class Scenes
 		p.mLoginButton = Button(login, "LoginButton", p, "loginButton", "UILogin", -100, -80);
 		p.mRegisterButton = Button(login, "RegisterButton", p, "registerButton", null, 100, -80);
 		Button(login, "BackButton", p, "BackButtonClicked", "UIBack", 0, -160);
-		p.mErrorMessageGO = Button(t, "ErrorMessage", p, "onErrorMessageDisable").gameObject;
-		p.mErrorMessageGO.SetActive(false);
+		// The error panel waits off screen; the code slides it in and out.
+		p.mErrorMessageGO = Button(t, "ErrorMessage", p, "onErrorMessageDisable", null, 0, 600).gameObject;
 		p.mErrorTitle = Text(p.mErrorMessageGO.transform, "Title", "", 0, 60);
 		p.mErrorDesc = Text(p.mErrorMessageGO.transform, "Desc", "");
 		p.mBlockInputOverlayGO = Go("BlockInput", t);
@@ -735,13 +735,15 @@ public static partial class Scenes
 		t.mTarget = Go("Target", go.transform, 0, 230).transform;
 		t.mHidePosition = new Vector3(0, 420, 0);
 		t.mToastLayoutList = new List<global::Toaster.ToastLayout>();
-		foreach (string name in new[] { "IconLayout", "TextLayout" })
+		// 0: icon (achievements, challenges), 1 (ONLYTEXT): text, 2: icon with a number (upgrade levels).
+		foreach (string name in new[] { "IconLayout", "TextLayout", "IconTextLayout" })
 		{
 			var layout = Go(name, t.mTarget);
 			var l = new global::Toaster.ToastLayout { mLayoutGO = layout };
 			l.mIcon = Sprite(layout.transform, "Icon", null, -200, 0);
 			l.mTitle = Text(layout.transform, "Title", "", 0, 20);
 			l.mLabel = Text(layout.transform, "Label", "", 0, -20);
+			if (name == "IconTextLayout") l.mIconText = Text(l.mIcon.transform, "IconText", "");
 			t.mToastLayoutList.Add(l);
 		}
 		return go;
