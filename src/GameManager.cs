@@ -473,6 +473,7 @@ public class GameManager : MonoBehaviour
 
         mChaseCam.transform.parent = myTransform;
 
+        AdsManager.instance.onGameOver(); AdsManager.instance.showGameOverAds();
         if (EvtOnGameOver != null)
             EvtOnGameOver();
     }
