@@ -107,6 +107,7 @@ public class GameManager : MonoBehaviour
         RageLevel               = 0.0f;
 
         EnemiesKilled           = 0;
+        DestructibleDestroyed   = 0;
         JumpsExecuted           = 0;
         PowerupPickedUp         = 0;
         BulletDeflected         = 0;
@@ -458,6 +459,12 @@ public class GameManager : MonoBehaviour
 
     public void notifyGameOver()
     {
+        GlobalStats.instance.addRun(this);
+        PlayerManager.instance.addCoin(CoinsCollected);
+        AchievementRuleHandler.instance.validateActiveAchievments(false);
+        if (Social.SocialManager.Instance != null && Social.SocialManager.Instance.IsLoggedIn && Social.SocialManager.Instance.finishedCheckedServer)
+            Social.SocialManager.Instance.onValidate(true);
+
         swapRide(null);
         mGangLeader = null;
 

@@ -92,6 +92,35 @@ public class GlobalStats
         }
     }
 
+    /// <summary>
+    /// Adds a finished run's counters (GameManager's, field for field) and saves.
+    /// </summary>
+    public void addRun(GameManager run)
+    {
+        mTotalDistanceTraveled += run.DistanceTraveled;
+        mLongestDistanceTraveled = Mathf.Max(mLongestDistanceTraveled, run.DistanceTraveled);
+        mTotalPlayTime += run.TimeElapsedSinceGameStarted;
+        mLongestPlayTime = Mathf.Max(mLongestPlayTime, run.TimeElapsedSinceGameStarted);
+        mTotalPlaythrough++;
+        mTotalJump += run.JumpsExecuted;
+        mTotalCoinsCollected += run.CoinsCollected;
+        mTotalEnemiesKilled += run.EnemiesKilled;
+        mTotalDestructiblesDestroyed += run.DestructibleDestroyed;
+        mTotalPowerupPickedUp += run.PowerupPickedUp;
+        mTotalBulletDeflected += run.BulletDeflected;
+        mTotalDoubleJump += run.DoubleJumpsExecuted;
+        mTotalFireBarrelDestroyed += run.FireBarrelDestroyed;
+        mTotalPillarTrapDestroyed += run.PillarTrapDestroyed;
+        mTotalMineDestroyed += run.MineDestroyed;
+        mTotalTrapTriggered += run.TrapTriggered;
+        mTotalSuperExecuted += run.SuperExecuted;
+        mTotalRevive += run.RevivedCount;
+        mTotalGetBurned += run.GetBurnedCount;
+        mTotalDieToLava += run.DieToLavaCount;
+        mTotalBikeCrashed += run.BikeCrashedCount;
+        save();
+    }
+
     public void save()
     {
         // Keys must match the ones read in the constructor; a renamed key makes that read throw
