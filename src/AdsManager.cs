@@ -113,8 +113,8 @@ public class AdsManager :MonoBehaviour
 
 	public void addAdsData(AdsData adsData)
 	{
-		// Dictionary.Add throws if the placement is already registered.
-		mAdsDataDictionary.Add(adsData.mPlacement, adsData);
+		// A screen loaded again (the menu after a run) registers its placement anew, replacing the old one.
+		mAdsDataDictionary[adsData.mPlacement] = adsData;
 	}
 
 	public void showStartGameAds()

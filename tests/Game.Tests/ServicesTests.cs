@@ -1,20 +1,15 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
-// Jobs 25-27: ads, analytics and downloads, against stubs/Server.
-public class ServicesTests
+// Jobs 25-27 as the program joins them: ads, analytics and downloads, against stubs/Server.
+public class ServicesTests : GameTest
 {
-	// Steps frames in real time, for answers from the server.
-	static bool Wait(Func<bool> done, float seconds = 10f)
-	{
-		var end = DateTime.UtcNow.AddSeconds(seconds);
-		while (!done() && DateTime.UtcNow < end) { EngineLoop.Step(1f / 30); System.Threading.Thread.Sleep(5); }
-		return done();
-	}
-
 	static HTTPDownload Downloads()
 	{
 		var dl = new GameObject("HTTPDownload").AddComponent<HTTPDownload>();
@@ -22,23 +17,16 @@ public class ServicesTests
 		return dl;
 	}
 
-	static T Part<T>(Transform parent, string name) where T : Component
-	{
-		var go = new GameObject(name);
-		go.transform.parent = parent;
-		return go.AddComponent<T>();
-	}
-
 	static ScoreContent Row(int rank, string country)
 	{
 		var go = new GameObject("Row" + rank);
 		go.SetActive(false);
 		var row = go.AddComponent<ScoreContent>();
-		row.mRank = Part<tk2dTextMesh>(go.transform, "Rank");
-		row.mName = Part<tk2dTextMesh>(go.transform, "Name");
-		row.mScore = Part<tk2dTextMesh>(go.transform, "Score");
-		row.mSprite = Part<tk2dSprite>(go.transform, "Flag");
-		row.mContentBG = Part<tk2dSprite>(go.transform, "BG");
+		row.mRank = GameScene.Part<tk2dTextMesh>(go.transform, "Rank");
+		row.mName = GameScene.Part<tk2dTextMesh>(go.transform, "Name");
+		row.mScore = GameScene.Part<tk2dTextMesh>(go.transform, "Score");
+		row.mSprite = GameScene.Part<tk2dSprite>(go.transform, "Flag");
+		row.mContentBG = GameScene.Part<tk2dSprite>(go.transform, "BG");
 		row.SetContent(rank, "p" + rank, 100 - rank, country);
 		go.SetActive(true);
 		return row;
@@ -52,7 +40,7 @@ public class ServicesTests
 		var dl = Downloads();
 		var rows = new[] { Row(1, "MY"), Row(2, "MY") };
 		Assert.False(rows[0].mSprite.gameObject.activeSelf);
-		Assert.True(Wait(() => rows.All(r => r.mSprite.gameObject.activeSelf)));
+		Assert.True(GameScene.Until(() => rows.All(r => r.mSprite.gameObject.activeSelf)));
 		Assert.NotNull(rows[0].mSprite.Collection);
 		Assert.Same(rows[0].mSprite.Collection, rows[1].mSprite.Collection);
 		Assert.Empty(dl.mLoadingList);
@@ -73,11 +61,11 @@ public class ServicesTests
 		var go = new GameObject("Ads");
 		go.SetActive(false);
 		var ads = go.AddComponent<Ads>();
-		ads.mTransparentMaskSprite = Part<tk2dSprite>(go.transform, "Mask");
-		ads.mSprite = Part<tk2dSprite>(go.transform, "AdImage");
+		ads.mTransparentMaskSprite = GameScene.Part<tk2dSprite>(go.transform, "Mask");
+		ads.mSprite = GameScene.Part<tk2dSprite>(go.transform, "AdImage");
 		foreach (var name in new[] { "adsButton", "exitButton" })
 		{
-			var item = Part<tk2dUIItem>(go.transform, name);
+			var item = GameScene.Part<tk2dUIItem>(go.transform, name);
 			item.gameObject.AddComponent<BoxCollider2D>();
 			item.sendMessageTarget = go;
 			item.SendMessageOnClickMethodName = name;
@@ -97,7 +85,7 @@ public class ServicesTests
 		var ads = HouseAd();
 		Assert.Same(ads, AdsManager.instance.mAds);
 		ads.load();
-		Assert.True(Wait(() => ads.mSprite.Collection != null));
+		Assert.True(GameScene.Until(() => ads.mSprite.Collection != null));
 		// 32x24 pixels at 100 per meter; the exit button sits on the top-right corner less 0.25 pixels.
 		Assert.Equal(0.1575f, ads.mExitButton.transform.localPosition.x, 4);
 		Assert.Equal(0.1175f, ads.mExitButton.transform.localPosition.y, 4);
@@ -131,9 +119,120 @@ public class ServicesTests
 		try
 		{
 			ads.load();
-			Assert.True(Wait(() => log.ToString().Contains("ads: 404")));
+			Assert.True(GameScene.Until(() => log.ToString().Contains("ads: 404")));
 		}
 		finally { Console.SetError(stderr); }
 		Assert.Null(ads.mSprite.Collection);
+	}
+
+	static void MainMenu()
+	{
+		MenuHost.Fresh();
+		MenuHost.Load("main_menu", 2f);
+		MenuHost.Tap("HomeMenuController", "StartGameOffline", settle: 0f);
+		MenuHost.Until(() => MenuHost.Find<CoreController>().currentController is MainMenuController);
+		MenuHost.Run(4f);
+	}
+
+	// Job 25: the leaderboard's placement shows every "ScoreAdsInterval" (3) entries, once the screen has slid in;
+	// while it shows the overlay blocks input and the screen takes none, and closing it gives input back. The menu
+	// loaded again after a run registers its placements anew.
+	[Fact]
+	public void ScreenAd_EveryThirdEntryBlocksInputUntilClosed()
+	{
+		MainMenu();
+		MenuHost.Load("gameplay", 2f);
+		GameManager.instance.notifyGameOver();
+		MenuHost.Tap("GameManager", "quit", settle: 0f);
+		MenuHost.Until(() => MenuHost.Find<CoreController>()?.currentController is MainMenuController);
+		MenuHost.Run(4f);
+		var ads = AdsManager.instance;
+		var score = MenuHost.Find<ScoreController>();
+		var data = ads.mAdsDataDictionary[score.mPlacementString];
+		Assert.Equal(3, data.mShowAdsInterval);
+		int opened = 0;
+		data.EvtOnShowAds += () => opened++;
+		for (int i = 1; i <= 3; i++)
+		{
+			MenuHost.Tap("MainMenuController", "ScoreButtonClicked", settle: 0f);
+			Assert.True(TestEnv.RunUntil(() => score.isEnabled || opened > 0));
+			Assert.Equal(i == 3 ? 1 : 0, opened);
+			if (i < 3) MenuHost.Tap("CoreController", "BackButtonClicked", settle: 5f);
+		}
+		Assert.True(ads.mAds.mTransparentMaskSprite.gameObject.activeInHierarchy);
+		Assert.False(score.isEnabled);
+		MenuHost.Run(0.1f);
+		Assert.False(ads.mAds.gameObject.activeSelf);
+		Assert.True(score.isEnabled);
+		Assert.True(data.mAdsInCache);
+	}
+
+	// Job 26: the menu's analytics: the session, each screen entered and an event the menu tracks reach the collector.
+	[Fact]
+	public void Analytics_MenuScreensAndItsEventReachTheCollector()
+	{
+		MainMenu();
+		string cid = PlayerPrefs.GetString("GAClientId");
+		MenuHost.Tap("CoreController", "OpenTalvirioGoLink", settle: 0.1f);
+		Assert.Equal(MenuHost.Find<CoreController>().mTalvirioGoURL, EngineLoop.LastOpenedURL);
+		List<JsonNode> hits = null;
+		using var http = new HttpClient();
+		MenuHost.Until(() =>
+		{
+			hits = http.GetStringAsync(TestEnv.ServerUrl + "collect/hits").Result.Split('\n').Where(l => l.Length > 0)
+				.Select(l => JsonNode.Parse(l)).Where(h => (string)h["cid"] == cid).ToList();
+			return hits.Count >= 4;
+		});
+		Assert.Equal(new[] { "event Counter Talvirio Go Clicked", "pageview start", "screenview Home Menu", "screenview Main Menu" },
+			hits.Select(h => string.Join(" ", new[] { "t", "sc", "cd", "ec", "ea" }.Select(k => (string)h[k]).Where(v => v != null))).OrderBy(h => h, StringComparer.Ordinal));
+	}
+
+	// Job 25, the end of a run: every third game over (EndGameAdsInterval) opens the end-game interstitial, which closes.
+	[Fact]
+	public void EndGameAd_EveryThirdGameOver()
+	{
+		MenuHost.Fresh();
+		MenuHost.Load("gameplay", 2f);
+		var data = AdsManager.instance.mAdsDataDictionary[AdsManager.instance.mEndGamePlacement];
+		int opened = 0, closed = 0;
+		data.EvtOnShowAds += () => opened++;
+		data.EvtOnCloseAds += () => closed++;
+		for (int i = 1; i <= 3; i++)
+		{
+			GameManager.instance.notifyGameOver();
+			Assert.Equal(i == 3 ? 1 : 0, opened);
+			MenuHost.Run(0.1f);
+			Assert.Equal(opened, closed);
+			MenuHost.Tap("GameManager", "restart", settle: 1f);
+		}
+		Assert.True(data.mAdsInCache);
+	}
+
+	// With the expansion downloader turned on in the settings and no main expansion file, the splash asks
+	// for it, fetches it through GooglePlayObbUtil when the player agrees, then goes on to the menu.
+	[Fact]
+	public void ExpansionData_MissingFileIsFetchedBeforeTheSplashGoesOn()
+	{
+		var flag = typeof(DaldeTec.Settings).GetField("mUseGooglePlayOBBDownloader", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+		string dir = Path.Combine(Path.GetTempPath(), "obb-" + Guid.NewGuid());
+		Environment.SetEnvironmentVariable("GAME_OBB_DIR", dir);
+		flag.SetValue(DaldeTec.Settings.Instance, true);
+		try
+		{
+			MenuHost.Fresh();
+			PlayerPrefs.SetInt("FirstTime", 1);
+			MenuHost.Load("splash");
+			Assert.Contains(LanguageManager.Instance.GetTextValue("OBBDownloadNotice"), MenuHost.Screen());
+			MenuHost.Run(10);
+			Assert.Equal("splash", Application.loadedLevelName);
+			MenuHost.Tap("SplashScreen", "onDownloadOBBClicked", settle: 15f);
+			Assert.True(File.Exists(Path.Combine(dir, "main.obb")));
+			Assert.Equal("main_menu", Application.loadedLevelName);
+		}
+		finally
+		{
+			flag.SetValue(DaldeTec.Settings.Instance, false);
+			Environment.SetEnvironmentVariable("GAME_OBB_DIR", null);
+		}
 	}
 }
