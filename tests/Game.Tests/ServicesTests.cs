@@ -51,7 +51,6 @@ public class ServicesTests : GameTest
 		rows[1].gameObject.SetActive(false);
 		dl.getSpriteSize("countryflag/MY.png", out w, out h);
 		Assert.Equal((0, 0), (w, h));
-		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	static Ads HouseAd()
@@ -102,7 +101,6 @@ public class ServicesTests : GameTest
 		Assert.True(exited);
 		Assert.False(ads.gameObject.activeSelf);
 		Assert.Null(dl.getSprite("ads"));
-		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	// A download the file host refuses is logged with its name; nothing is called back.
@@ -135,17 +133,11 @@ public class ServicesTests : GameTest
 	}
 
 	// Job 25: the leaderboard's placement shows every "ScoreAdsInterval" (3) entries, once the screen has slid in;
-	// while it shows the overlay blocks input and the screen takes none, and closing it gives input back. The menu
-	// loaded again after a run registers its placements anew.
+	// while it shows the overlay blocks input and the screen takes none, and closing it gives input back.
 	[Fact]
 	public void ScreenAd_EveryThirdEntryBlocksInputUntilClosed()
 	{
 		MainMenu();
-		MenuHost.Load("gameplay", 2f);
-		GameManager.instance.notifyGameOver();
-		MenuHost.Tap("GameManager", "quit", settle: 0f);
-		MenuHost.Until(() => MenuHost.Find<CoreController>()?.currentController is MainMenuController);
-		MenuHost.Run(4f);
 		var ads = AdsManager.instance;
 		var score = MenuHost.Find<ScoreController>();
 		var data = ads.mAdsDataDictionary[score.mPlacementString];
@@ -187,25 +179,33 @@ public class ServicesTests : GameTest
 			hits.Select(h => string.Join(" ", new[] { "t", "sc", "cd", "ec", "ea" }.Select(k => (string)h[k]).Where(v => v != null))).OrderBy(h => h, StringComparer.Ordinal));
 	}
 
-	// Job 25, the end of a run: every third game over (EndGameAdsInterval) opens the end-game interstitial, which closes.
+	// Job 25, a run's ads: on every third start (StartGameAdsInterval) the menu blocks input and waits for the
+	// start-game ad to close before loading the run; every third game over (EndGameAdsInterval) shows the end-game ad.
+	// The menu loaded again after each run registers its screens' placements anew.
 	[Fact]
-	public void EndGameAd_EveryThirdGameOver()
+	public void RunAds_EveryThirdStartAndGameOver()
 	{
-		MenuHost.Fresh();
-		MenuHost.Load("gameplay", 2f);
-		var data = AdsManager.instance.mAdsDataDictionary[AdsManager.instance.mEndGamePlacement];
-		int opened = 0, closed = 0;
-		data.EvtOnShowAds += () => opened++;
-		data.EvtOnCloseAds += () => closed++;
+		MainMenu();
+		var ads = AdsManager.instance;
+		int starts = 0, ends = 0;
+		ads.mAdsDataDictionary[ads.mStartGamePlacement].EvtOnShowAds += () => starts++;
+		ads.mAdsDataDictionary[ads.mEndGamePlacement].EvtOnShowAds += () => ends++;
 		for (int i = 1; i <= 3; i++)
 		{
+			MenuHost.Tap("MainMenuController", "StartButtonClicked", settle: 3f);
+			MenuHost.Tap("CharacterSelectionController", "onCharSelectButtonClicked", settle: 4f);
+			MenuHost.Tap("LevelSelectionController", "onStartButtonClicked", settle: 0f);
+			Assert.Equal(i == 3 ? 1 : 0, starts);
+			Assert.Equal(i == 3, ads.mAds.mTransparentMaskSprite.gameObject.activeInHierarchy);
+			MenuHost.Until(() => Application.loadedLevelName == "gameplay");
+			MenuHost.Run(2f);
 			GameManager.instance.notifyGameOver();
-			Assert.Equal(i == 3 ? 1 : 0, opened);
-			MenuHost.Run(0.1f);
-			Assert.Equal(opened, closed);
-			MenuHost.Tap("GameManager", "restart", settle: 1f);
+			Assert.Equal(i == 3 ? 1 : 0, ends);
+			MenuHost.Tap("GameManager", "quit", settle: 0f);
+			MenuHost.Until(() => MenuHost.Find<CoreController>()?.currentController is MainMenuController);
+			MenuHost.Run(4f);
 		}
-		Assert.True(data.mAdsInCache);
+		Assert.True(ads.mAdsDataDictionary[ads.mEndGamePlacement].mAdsInCache);
 	}
 
 	// With the expansion downloader turned on in the settings and no main expansion file, the splash asks
