@@ -19,8 +19,6 @@ public static class Build
 		return go;
 	}
 
-	public static T Add<T>(GameObject go) where T : Component { return go.AddComponent<T>(); }
-
 	public static tk2dTextMesh Text(Transform parent, string name, string text = "", float x = 0, float y = 0)
 	{
 		var t = Go(name, parent, x, y).AddComponent<tk2dTextMesh>();
@@ -73,14 +71,6 @@ public static class Build
 		a.clip = new AudioClip { name = name, length = 1f };
 		a.playOnAwake = false;
 		return a;
-	}
-
-	public static tk2dUILayout Layout(GameObject go, float w, float h)
-	{
-		var l = go.AddComponent<tk2dUILayout>();
-		l.bMin = new Vector3(-w / 2, -h / 2, 0);
-		l.bMax = new Vector3(w / 2, h / 2, 0);
-		return l;
 	}
 
 	public static GameObject Prefab(Func<GameObject> build) { return EngineLoop.MakePrefab(build); }

@@ -370,7 +370,7 @@ public static partial class Scenes
 	static GameObject CharacterButtonPrefab()
 	{
 		var go = Go("CharacterButton");
-		Layout(go, 0, 0);
+		go.AddComponent<tk2dUILayout>();
 		Toggle(go);
 		var b = go.AddComponent<CharacterButton>();
 		b.mSprite = Sprite(go.transform, "Sprite");
@@ -425,7 +425,7 @@ public static partial class Scenes
 	static GameObject LevelButtonPrefab()
 	{
 		var go = Go("LevelButton");
-		Layout(go, 0, 0);
+		go.AddComponent<tk2dUILayout>();
 		Toggle(go);
 		var b = go.AddComponent<LevelButton>();
 		b.mSprite = Sprite(go.transform, "Sprite");
@@ -490,7 +490,7 @@ public static partial class Scenes
 		return Prefab(() =>
 		{
 			var go = Go(name);
-			Layout(go, 0, 0);
+			go.AddComponent<tk2dUILayout>();
 			var c = go.AddComponent<T>();
 			buttons?.Invoke(c, go.transform);
 			Fill(c);
