@@ -284,7 +284,7 @@ public class GameOverPanel : MonoBehaviour
 	void show()
 	{
 		GameManager gm = GameManager.instance;
-		mDistance.text = gm.DistanceTraveled.ToString("#,0m");
+		mDistance.text = ((int)gm.DistanceTraveled).ToString("#,0m");
 		mCoins.text = gm.CoinsCollected.ToString("#,0") + " " + Convert.ToChar(164);
 		mKills.text = gm.EnemiesKilled.ToString("#,0");
 		mPanel.SetActive(true);

@@ -58,21 +58,21 @@ public static partial class Scenes
 				Put(s, PowerupSpawner(), 19, 0.4f);
 				Put(s, Crate(), 23);
 			})),
-			Prefab(() => Sequence("Mine", 1, 24, s =>
+			Prefab(() => Sequence("Mines", 1, 24, s =>
 			{
 				Put(s, Ground(24), 0);
 				Coins(s, 3, 8);
 				Put(s, Mine(), 12);
 				Put(s, Crate(), 18);
 			})),
-			Prefab(() => Sequence("Pillar", 1, 28, s =>
+			Prefab(() => Sequence("Pillars", 1, 28, s =>
 			{
 				Put(s, Ground(28), 0);
 				Put(s, PillarTrap(p), 8);
 				Coins(s, 16, 19);
 				Put(s, Bandit(p, false), 23);
 			})),
-			Prefab(() => Sequence("FireBarrel", 2, 26, s =>
+			Prefab(() => Sequence("FireBarrels", 2, 26, s =>
 			{
 				Put(s, Ground(26), 0);
 				Put(s, Go("RidePickupSpawner").AddComponent<RandomRidePickup>().gameObject, 3);

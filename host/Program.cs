@@ -51,8 +51,8 @@ static class Program
 				}
 				string reply = Player.Do(line);
 				if (reply != null) Console.WriteLine(reply);
-				// Taps and keys start slides and fades: the next command waits for them.
-				if (cmd == "tap" || cmd == "key") holdUntil = Time.unscaledTime + settle;
+				// Taps and keys start slides and fades: the next command waits for them (not in a run, where timing is the player's).
+				if ((cmd == "tap" || cmd == "key") && Application.loadedLevelName != "gameplay") holdUntil = Time.unscaledTime + settle;
 			}
 			if (lines.IsCompleted && Time.unscaledTime >= holdUntil) { Application.Quit(); EngineLoop.Step(Frame); return 0; }
 
