@@ -723,7 +723,6 @@ public static partial class Scenes
 		a.mAdsButton = Button(go.transform, "AdsButton", a, "adsButton");
 		a.mExitButton = Button(go.transform, "ExitButton", a, "exitButton", "X");
 		foreach (Transform child in go.transform) child.gameObject.SetActive(false);
-		a.mAdsImageURL = ServerUrl + "data/ads/ads.png";
 	}
 
 	// ---------------------------------------------------------------- prefabs loaded by path
