@@ -370,7 +370,7 @@ public static partial class Scenes
 	static GameObject CharacterButtonPrefab()
 	{
 		var go = Go("CharacterButton");
-		Layout(go, 0, 0);
+		go.AddComponent<tk2dUILayout>();
 		Toggle(go);
 		var b = go.AddComponent<CharacterButton>();
 		b.mSprite = Sprite(go.transform, "Sprite");
@@ -425,7 +425,7 @@ public static partial class Scenes
 	static GameObject LevelButtonPrefab()
 	{
 		var go = Go("LevelButton");
-		Layout(go, 0, 0);
+		go.AddComponent<tk2dUILayout>();
 		Toggle(go);
 		var b = go.AddComponent<LevelButton>();
 		b.mSprite = Sprite(go.transform, "Sprite");
@@ -490,7 +490,7 @@ public static partial class Scenes
 		return Prefab(() =>
 		{
 			var go = Go(name);
-			Layout(go, 0, 0);
+			go.AddComponent<tk2dUILayout>();
 			var c = go.AddComponent<T>();
 			buttons?.Invoke(c, go.transform);
 			Fill(c);
@@ -723,7 +723,6 @@ public static partial class Scenes
 		a.mAdsButton = Button(go.transform, "AdsButton", a, "adsButton");
 		a.mExitButton = Button(go.transform, "ExitButton", a, "exitButton", "X");
 		foreach (Transform child in go.transform) child.gameObject.SetActive(false);
-		a.mAdsImageURL = ServerUrl + "data/ads/ads.png";
 	}
 
 	// ---------------------------------------------------------------- prefabs loaded by path
