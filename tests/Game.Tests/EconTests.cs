@@ -1,0 +1,88 @@
+using System;
+using System.Linq;
+using Social;
+using UnityEngine;
+using Xunit;
+
+// The menu scene with the player at the main menu, offline or logged in to Facebook (achievements synced,
+// challenges set), as the host starts it.
+static class EconMenu
+{
+	public static BaseController Current { get { return MenuHost.Find<CoreController>().currentController; } }
+	public static SocialManager Social { get { return SocialManager.Instance; } }
+
+	public static void MainMenu(bool facebook, string server = null)
+	{
+		MenuHost.Fresh(server);
+		Open(facebook);
+	}
+
+	// Loads the menu; a restored Facebook session goes straight to the main menu.
+	public static void Open(bool facebook)
+	{
+		MenuHost.Load("main_menu", 2f);
+		if (Current is HomeMenuController)
+		{
+			MenuHost.Tap("HomeMenuController", facebook ? "FBLoginButtonClicked" : "StartGameOffline", settle: 0f);
+			MenuHost.Until(() => Current is MainMenuController);
+		}
+		if (facebook) MenuHost.Until(() => Social.AchievementManager.AchievementSynced && Social.finishedCheckedServer && !Social.isUpdatingChallenge);
+		MenuHost.Run(4f);
+	}
+
+	public static bool FBHas(string achievementId)
+	{
+		var res = new Social.FBWrapper.FBRequestResult();
+		Assert.True(GameScene.Run(Social, Social.GetFBEarnedAchievements(res)));
+		return Social.FBEarnedAchievementIDList.Contains(achievementId);
+	}
+
+	public const string Ach = "http://achievements.example/achievements_2/";
+}
+
+// Job 11 (upgrades) and the unlocks of jobs 6-7 that rest on achievements and lifetime distance.
+public class EconTests : GameTest
+{
+	// The first visit shows the tutorial, then the first power-up's info; a level costs coins (too few:
+	// the button is off and a tap is refused); each level is saved, earns its achievement (sent to
+	// Facebook) and is toasted; level 5 is the last; the levels come back from Facebook after a restart.
+	[Fact]
+	public void Upgrades_TooFewCoinsRefused_BoughtToLevelFive_AchievementsSyncedBack()
+	{
+		EconMenu.MainMenu(facebook: true);
+		MenuHost.Tap("UpgradeController", "onUpgradeButtonClick", settle: 3f);
+		Assert.Contains("[upgrade tutorial]", MenuHost.Screen());
+		MenuHost.Tap("UpgradeController", "onFirstTimeTargetButtonClicked", settle: 3f);
+		Assert.Contains("\"Blocks hits while it lasts. Upgrade it to last longer and block more.\"", MenuHost.Screen());
+		MenuHost.Tap("UpgradeController", "onInfoMessageBack", settle: 2f);
+
+		var shield = MenuHost.Find<UpgradeController>().GetComponentsInChildren<UpgradeItem>().First();
+		Assert.Equal("not tappable (disabled)", Player.Tap("UpgradeItem", "onUpgradeClicked", "0"));
+		PlayerManager.instance.addCoin(400);
+		shield.onUpgradeClicked();
+		Assert.Equal(0, PowerupUpgradeManager.instance.getPowerupLevel("Shield"));
+		Assert.Equal(400, PlayerManager.instance.coin);
+
+		PlayerManager.instance.addCoin(18600);
+		MenuHost.Tap("CoreController", "BackButtonClicked", settle: 3f);
+		MenuHost.Tap("UpgradeController", "onUpgradeButtonClick", settle: 3f);
+		MenuHost.Tap("UpgradeItem", "onUpgradeClicked", "0", settle: 0.5f);
+		Assert.Contains("\"Shield!\"", MenuHost.Screen());
+		Assert.Contains("\"Level 1!\"", MenuHost.Screen());
+		for (int i = 2; i <= 5; i++) MenuHost.Tap("UpgradeItem", "onUpgradeClicked", "0", settle: 0.5f);
+		Assert.Equal(5, PowerupUpgradeManager.instance.getPowerupLevel("Shield"));
+		Assert.Equal(0, PlayerManager.instance.coin);
+		Assert.Equal("MAX", shield.mTextMeshPrice.text);
+		Assert.Contains("\"Level 5: lasts 10s, blocks 3 hit(s)\"", MenuHost.Screen());
+		Assert.Equal(5, Convert.ToInt32(SecuredPlayerPrefs.getHashtable("UpgradeStatus", null)["Shield"]));
+		Assert.All(Enumerable.Range(1, 5), i => Assert.True(EconMenu.FBHas(EconMenu.Ach + "ach_upgrade_shield_" + i + ".html")));
+		Assert.False(EconMenu.FBHas(EconMenu.Ach + "ach_upgrade_rage_1.html"));
+
+		MenuHost.Restart();
+		EconMenu.Open(facebook: true);
+		MenuHost.Tap("UpgradeController", "onUpgradeButtonClick", settle: 3f);
+		Assert.Equal(5, PowerupUpgradeManager.instance.getPowerupLevel("Shield"));
+		Assert.Equal(0, PowerupUpgradeManager.instance.getPowerupLevel("RageCharge Rate Enhance"));
+		Assert.Contains("\"MAX\"", MenuHost.Screen());
+	}
+}
