@@ -85,4 +85,38 @@ public class EconTests : GameTest
 		Assert.Equal(0, PowerupUpgradeManager.instance.getPowerupLevel("RageCharge Rate Enhance"));
 		Assert.Contains("\"MAX\"", MenuHost.Screen());
 	}
+
+	// A hero whose achievement Facebook holds (earned on another device) is unlocked after the sync; the
+	// other levels unlock once the lifetime distance reaches 25,000 m, which earns and toasts their
+	// achievements and sends them to Facebook.
+	[Fact]
+	public void Unlocks_HeroByItsFacebookAchievement_LevelsByLifetimeDistance()
+	{
+		EconMenu.MainMenu(facebook: true);
+		Assert.True(CharacterStats.instance.isCharacterLocked("Kulat"));
+		var res = new Social.FBWrapper.FBRequestResult();
+		Assert.True(GameScene.Run(EconMenu.Social, EconMenu.Social.SubmitAchievement(EconMenu.Ach + "ach_char_kulat.html", res)));
+		GlobalStats.instance.mTotalDistanceTraveled = 24999;
+		GlobalStats.instance.save();
+
+		MenuHost.Restart();
+		EconMenu.Open(facebook: true);
+		MenuHost.Tap("MainMenuController", "StartButtonClicked", settle: 3f);
+		Assert.False(CharacterStats.instance.isCharacterLocked("Kulat"));
+		Assert.True(CharacterStats.instance.isCharacterLocked("QiQi"));
+		MenuHost.Tap("CharacterSelectionController", "onCharSelectButtonClicked", settle: 4f);
+		Assert.Contains("[abandoned school_L]", MenuHost.Screen());
+		Assert.True(LevelStats.instance.isLevelLocked("AbandonedSchool"));
+
+		MenuHost.Tap("CoreController", "BackButtonClicked", settle: 4f);
+		GlobalStats.instance.mTotalDistanceTraveled = 25000;
+		MenuHost.Tap("CharacterSelectionController", "onCharSelectButtonClicked", settle: 0.5f);
+		Assert.Contains("\"Back to School\"", MenuHost.Screen());
+		MenuHost.Run(4f);
+		Assert.Contains("[abandoned school]", MenuHost.Screen());
+		Assert.Contains("[destroyed city]", MenuHost.Screen());
+		Assert.False(LevelStats.instance.isLevelLocked("DestroyedCity"));
+		Assert.True(EconMenu.FBHas(EconMenu.Ach + "ach_level_abandonedschool.html"));
+		Assert.True(EconMenu.FBHas(EconMenu.Ach + "ach_level_destroyedcity.html"));
+	}
 }

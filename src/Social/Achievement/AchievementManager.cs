@@ -82,7 +82,7 @@ namespace Social.Achievement
 				yield return social.StartCoroutine(social.SubmitAchievement(id, result));
 				if(result.Success)
 				{	
-					CollectionHelper.FastRemove(mPendingAchievementID, i);
+					CollectionHelper.FastRemove(mPendingAchievementID, id);
 					count--;
 				}
 				else
