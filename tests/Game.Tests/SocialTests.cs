@@ -1,0 +1,105 @@
+using System;
+using System.Linq;
+using Social;
+using UnityEngine;
+using Xunit;
+
+// Jobs 13 and 15-18 through the host's menu scene, against stubs/Server and the Facebook stand-in.
+public class SocialTests : GameTest
+{
+	static SocialManager Social { get { return SocialManager.Instance; } }
+
+	// Sharing from the main menu logs in first; the share pays the server's reward (5 gems) once a day,
+	// with a toast. Logged out from the options, the next start is at the home screen; logged in, the
+	// next start restores the session and goes to the main menu.
+	[Fact]
+	public void Facebook_ShareRewardOnceADay_LogoutAndSessionRestore()
+	{
+		EconMenu.MainMenu(facebook: false);
+		Assert.False(Social.IsLoggedIn);
+		MenuHost.Tap("MainMenuController", "FBButtonClicked", settle: 0f);
+		MenuHost.Until(() => PlayerManager.instance.gem == 10);
+		MenuHost.Run(0.5f);
+		Assert.Contains("\"+5 " + Convert.ToChar(182) + "\"", MenuHost.Screen());
+		Assert.True(Social.IsLoggedIn);
+		MenuHost.Run(4f);
+		MenuHost.Tap("MainMenuController", "FBButtonClicked", settle: 4f);
+		Assert.Equal(10, PlayerManager.instance.gem);
+
+		MenuHost.Restart();
+		MenuHost.Load("main_menu", 2f);
+		MenuHost.Until(() => EconMenu.Current is MainMenuController && Social.AchievementManager.AchievementSynced);
+		MenuHost.Run(4f);
+		MenuHost.Tap("MainMenuController", "OptionButtonClicked", settle: 4f);
+		Assert.Contains("\"Log out\"", MenuHost.Screen());
+		MenuHost.Tap("SettingController", "LogoutFBClicked", settle: 1f);
+		Assert.Contains("\"Log in\"", MenuHost.Screen());
+		Assert.False(Social.IsLoggedIn);
+
+		MenuHost.Restart();
+		MenuHost.Load("main_menu", 4f);
+		Assert.IsType<HomeMenuController>(EconMenu.Current);
+	}
+
+	// A tap that refetches the board, then the wait for the server's answer.
+	static ScoreContent[] Board(ScoreController s, string method, string arg = null)
+	{
+		MenuHost.Tap("ScoreController", method, arg, settle: 0f);
+		MenuHost.Until(() => s.mScrollArea.gameObject.activeSelf);
+		MenuHost.Run(0.5f);
+		return s.mScrollArea.contentContainer.GetComponentsInChildren<ScoreContent>();
+	}
+
+	static ScoreContent Pinned(ScoreController s)
+	{
+		return (ScoreContent)typeof(ScoreController).GetField("mAnchoredItem", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(s);
+	}
+
+	// Global, Weekly and Facebook tabs come from the server for the level of the page, with the rows'
+	// flags from the file host; the player's row is marked and, out of view, pinned at the edge; the
+	// Local tab is the device's board; the pages go round the levels.
+	[Fact]
+	public void Leaderboard_TabsFilledPerLevelPage_PlayerRowPinned_LocalBoard()
+	{
+		using var server = new StandInServer(null);
+		EconMenu.MainMenu(facebook: true, server: server.Url);
+		var q = SELDELOR.LeaderboardQuery.Instance;
+		for (int i = 1; i <= 11; i++)
+		{
+			string id = "9000" + i;
+			Assert.True(GameScene.Run(q, q.register(id, "Rival", i.ToString(), "", "", "ms_MY", "", new SELDELOR.QueryResult())));
+			Assert.True(GameScene.Run(q, q.submitScore(id, "app", "DestroyedCity", 1000 + i, new SELDELOR.QueryResult())));
+		}
+		Assert.True(GameScene.Run(Social, Social.SubmitScore("DestroyedCity", 950, new Social.FBWrapper.FBRequestResult())));
+
+		MenuHost.Tap("MainMenuController", "ScoreButtonClicked", settle: 0f);
+		var screen = MenuHost.Find<ScoreController>();
+		MenuHost.Until(() => MenuHost.Screen().Contains("\"Siti Aminah\""));
+		MenuHost.Run(3f);
+		Board(screen, "onPrevButtonPressed");
+		Assert.Contains("\"Destroyed City\"", MenuHost.Screen());
+		foreach (int tab in new[] { 0, 1 })
+		{
+			var rows = Board(screen, "LeaderboardChanged", tab.ToString());
+			Assert.Equal(new[] { "Rival 11", "Rival 10", "Rival 9" }, rows.Take(3).Select(r => r.mName.text));
+			Assert.Equal("1,011", rows[0].mScore.text);
+			Assert.Equal(("12", "Local Player", "950"), (rows[11].mRank.text, rows[11].mName.text, rows[11].mScore.text));
+			Assert.True(rows[0].mSprite.gameObject.activeSelf);
+			Assert.True(Pinned(screen).gameObject.activeSelf);
+			Assert.Equal(("12", "Local Player"), (Pinned(screen).mRank.text, Pinned(screen).mName.text));
+			Assert.Equal(screen.mLowerAnchor, Pinned(screen).transform.localPosition.y);
+		}
+		// The Facebook stand-in's user has no friends: as a login with two friends playing would, the
+		// query gets their ids; the board is theirs and the player's, flags by the server's country codes.
+		q.setFriendList(new System.Collections.Generic.List<string> { "90001", "90002" });
+		var board = Board(screen, "LeaderboardChanged", "2");
+		Assert.Equal(new[] { "Rival 2", "Rival 1", "Local Player", "" }, board.Take(4).Select(r => r.mName.text));
+		Assert.Equal(new[] { "my", "my", "us" }, board.Take(3).Select(r => r.mCountryCode));
+		Assert.True(board[1].mSprite.gameObject.activeSelf);
+		Assert.False(Pinned(screen).gameObject.activeSelf);
+		Board(screen, "LeaderboardChanged", "3");
+		board = Board(screen, "onNextButtonPressed");
+		Assert.Contains("\"Destroyed Town\"", MenuHost.Screen());
+		Assert.Equal(("1", "-", "900"), (board[0].mRank.text, board[0].mName.text, board[0].mScore.text));
+	}
+}
