@@ -662,7 +662,11 @@ public static partial class Scenes
 		c.mNextChallengeTextMesh = Text(c.mDailyChallengeContentGO.transform, "NextChallenge", "", 0, -200);
 		c.mWeeklyChallengeContentGO = Go("Weekly", c.mChallengeMenu.transform);
 		c.mWeeklyChallengeItemHolder = Go("Items", c.mWeeklyChallengeContentGO.transform, -190, 100).transform;
-		c.mDailyChallengeItemPrefab = Row<DailyChallengeItem>("DailyChallengeItem", (item, p) => Toggle(item.gameObject));
+		c.mDailyChallengeItemPrefab = Row<DailyChallengeItem>("DailyChallengeItem", (item, p) =>
+		{
+			Toggle(item.gameObject);
+			item.mCompletedGO = Sprite(p, "Completed", "daily completed mark").gameObject;
+		});
 		c.mWeeklyChallengeItemPrefab = Row<WeeklyChallengeItem>("WeeklyChallengeItem");
 		c.mFBButton = SlicedButton(c.mChallengeMenu.transform, "FBButton", c, "FBLoginButtonClicked", null, 0, 0).gameObject;
 		c.mFBButtonImage = c.mFBButton.GetComponentInChildren<tk2dSlicedSprite>(true);

@@ -102,4 +102,65 @@ public class SocialTests : GameTest
 		Assert.Contains("\"Destroyed Town\"", MenuHost.Screen());
 		Assert.Equal(("1", "-", "900"), (board[0].mRank.text, board[0].mName.text, board[0].mScore.text));
 	}
+
+	// A run's counters as GameManager holds them while it runs (set here without the run's scene).
+	static void RunCounters(int coins, float distance, int kills, int destroyed)
+	{
+		var gm = GameManager.instance;
+		if (gm == null)
+		{
+			var go = new GameObject("GameManager");
+			go.SetActive(false);
+			gm = go.AddComponent<GameManager>();
+			typeof(GameManager).GetProperty("instance").SetValue(null, gm);
+		}
+		foreach (var (name, value) in new (string, object)[] { ("CoinsCollected", coins), ("DistanceTraveled", distance), ("EnemiesKilled", kills), ("DestructibleDestroyed", destroyed) })
+			typeof(GameManager).GetProperty(name).SetValue(gm, value);
+	}
+
+	// Today's challenge (any of the server's set) met during a run is paid and toasted at once, and only
+	// once; weekly progress is kept only at the end of the run. The next challenge day (server time)
+	// continues the streak: day 2 pays 500; a day missed starts it over. The challenge screen shows the
+	// daily track and the weekly grid; the main menu's ticker shows today's challenge.
+	[Fact]
+	public void Challenges_DailyPaidOnce_WeeklyKeptAtTheEnd_StreakDayAndScreen()
+	{
+		EconMenu.MainMenu(facebook: true);
+		var daily = Social.dailyChallengeList[0];
+		var weekly = Social.weeklyChallengeList;
+		Assert.Contains("\"Today: " + daily.description + "\"", MenuHost.Screen());
+		Assert.Equal((global::Social.Challenge.RewardType.Coin, 250), (daily.mReward.mType, daily.mReward.mAmount));
+
+		RunCounters(700, 3100, 25, 12);
+		Social.onValidate(false);
+		MenuHost.Until(() => daily.isComplete());
+		MenuHost.Run(0.5f);
+		Assert.Contains("\"+250 " + Convert.ToChar(164) + "\"", MenuHost.Screen());
+		Assert.Equal(250, PlayerManager.instance.coin);
+		Assert.All(weekly, w => Assert.Equal(0, w.mCurrentValue));
+
+		Social.onValidate(true);
+		MenuHost.Until(() => weekly.Any(w => w.mCurrentValue > 0));
+		Assert.Equal(250, PlayerManager.instance.coin);
+		Assert.All(weekly, w => Assert.False(w.isComplete()));
+
+		Social.forceNextDay();
+		MenuHost.Until(() => Social.challengeDay == 1);
+		Assert.Equal(500, Social.dailyChallengeList[0].mReward.mAmount);
+		Assert.False(Social.dailyChallengeList[0].isComplete());
+		MenuHost.Tap("ChallengeController", "onChallengeButtonClick", settle: 3f);
+		string screen = MenuHost.Screen();
+		Assert.Contains("\"" + Social.dailyChallengeList[0].description + "\"", screen);
+		Assert.Contains("\"Next challenge in ", screen);
+		var days = MenuHost.Find<ChallengeController>().GetComponentsInChildren<DailyChallengeItem>();
+		Assert.Equal(new[] { true, false, false, false, false }, days.Select(d => d.mCompletedGO.activeSelf));
+		Assert.Equal((500, "Day 2"), (days[1].mData.mRewardAmount, days[1].mDay.text));
+		Assert.Equal("daily_reward_unknown", days[4].mFrameSprite.CurrentSprite.name);
+		MenuHost.Tap("ChallengeController", "onChallengeToggleChanged", "1", settle: 2f);
+		Assert.Contains("\"" + weekly[0].description + "\"", MenuHost.Screen());
+		Assert.Contains("\"" + weekly[0].mCurrentValue.ToString("#,0") + "\"", MenuHost.Screen());
+
+		Social.forceNextDay();
+		MenuHost.Until(() => Social.challengeDay == 0);
+	}
 }
