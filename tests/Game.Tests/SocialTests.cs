@@ -163,4 +163,61 @@ public class SocialTests : GameTest
 		Social.forceNextDay();
 		MenuHost.Until(() => Social.challengeDay == 0);
 	}
+
+	// A lifetime stat reaching its target earns the achievement at the run's end check: toasted, sent
+	// to Facebook, and after a restart synced back from there; the achievement screen shows it earned
+	// and the statistics tab shows the stat.
+	[Fact]
+	public void Achievements_EarnedFromAStat_SentToFacebookAndSyncedBack_BothTabs()
+	{
+		EconMenu.MainMenu(facebook: true);
+		MenuHost.Tap("MainMenuController", "AchievementButtonClicked", settle: 4f);
+		Assert.Contains("[achievement_coin 1]", MenuHost.Screen());
+		Assert.Contains("\"0 / 1,000\"", MenuHost.Screen());
+		GlobalStats.instance.mTotalCoinsCollected = 1000;
+		GlobalStats.instance.save();
+		AchievementRuleHandler.instance.validateActiveAchievments(false);
+		MenuHost.Run(0.5f);
+		Assert.Contains("\"Achievement unlocked!\"", MenuHost.Screen());
+		Assert.Contains("\"Coin Collector\"", MenuHost.Screen());
+		MenuHost.Until(() => EconMenu.FBHas(EconMenu.Ach + "ach_coin_1.html"));
+		Assert.False(EconMenu.FBHas(EconMenu.Ach + "ach_distance_1.html"));
+
+		MenuHost.Restart();
+		EconMenu.Open(facebook: true);
+		Assert.True(Social.AchievementList.Single(a => a.mId == EconMenu.Ach + "ach_coin_1.html").mEarned);
+		MenuHost.Tap("MainMenuController", "AchievementButtonClicked", settle: 4f);
+		Assert.Contains("[achievement_coin]", MenuHost.Screen());
+		Assert.Contains("[achievement_distance 1]", MenuHost.Screen());
+		MenuHost.Tap("AchievementController", "NextTabButton", settle: 2f);
+		string stats = MenuHost.Screen();
+		Assert.Contains("\"Statistics\"", stats);
+		Assert.Contains("\"Coins collected\"", stats);
+		Assert.Contains("\"1,000\"", stats);
+	}
+
+	// The partner sign-in opens by name from character selection; a wrong password slides in the error
+	// panel with the server's message, a tap slides it away, the account's password passes.
+	[Fact]
+	public void PartnerSignIn_FromCharacterSelection_ErrorPanelThenPass()
+	{
+		EconMenu.MainMenu(facebook: false);
+		MenuHost.Tap("MainMenuController", "StartButtonClicked", settle: 4f);
+		MenuHost.Tap("CharacterSelectionController", "promptTalvirioFenroRiaLogin", settle: 2f);
+		Assert.DoesNotContain("Invalid username", MenuHost.Screen());
+		Assert.Null(Player.Type("TalvirioFenroRiaLoginController", "mTextInputID", "tester"));
+		Assert.Null(Player.Type("TalvirioFenroRiaLoginController", "mTextInputPwd", "wrong"));
+		MenuHost.Tap("TalvirioFenroRiaLoginController", "loginButton", settle: 0f);
+		MenuHost.Until(() => MenuHost.Screen().Contains("\"Invalid username or password.\""));
+		MenuHost.Run(2f);
+		MenuHost.Tap("TalvirioFenroRiaLoginController", "onErrorMessageDisable", settle: 2f);
+		Assert.DoesNotContain("Invalid username", MenuHost.Screen());
+		Assert.Null(Player.Type("TalvirioFenroRiaLoginController", "mTextInputPwd", "letmein1"));
+		MenuHost.Tap("TalvirioFenroRiaLoginController", "loginButton", settle: 0f);
+		var screen = MenuHost.Find<TalvirioFenroRiaLoginController>();
+		MenuHost.Until(() => PlayerPrefs.GetInt(screen.mPrefsKey_FirstPressSeriGala) == 1);
+		MenuHost.Run(2f);
+		Assert.DoesNotContain("Username", MenuHost.Screen());
+		Assert.IsType<CharacterSelectionController>(EconMenu.Current);
+	}
 }
