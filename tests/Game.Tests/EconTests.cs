@@ -119,4 +119,59 @@ public class EconTests : GameTest
 		Assert.True(EconMenu.FBHas(EconMenu.Ach + "ach_level_abandonedschool.html"));
 		Assert.True(EconMenu.FBHas(EconMenu.Ach + "ach_level_destroyedcity.html"));
 	}
+
+	// Steps a run, closing a dialogue as a tap on its bubble does.
+	static bool Play(Func<bool> until, float seconds)
+	{
+		for (float t = 0; t < seconds && !until(); t += 1f / 30)
+		{
+			if (Dialogue.instance.mDialogueGO.activeSelf) Assert.Null(Player.Tap("Dialogue", "onExit"));
+			EngineLoop.Step(1f / 30);
+		}
+		return until();
+	}
+
+	// Job 12's in-game gem store: with too few gems for the revive, the popup opens the store over the
+	// run (the revive needs a Facebook login); it lists only the gem packs with their market prices; a purchase blocks it until the billing
+	// stand-in answers unpaid; back closes it and the revive offer takes taps again.
+	[Fact]
+	public void InGameStore_FromTheRevivePopup_GemPacksOnly_UnpaidPurchaseUnblocks()
+	{
+		TestEnv.Fresh();
+		UnityEngine.Random.seed = 1;
+		Scenes.Register(TestEnv.ServerUrl);
+		GlobalSettings.instance.mCharacterSelected = "X";
+		foreach (var key in new[] { "trapSeen", "powerupCoin", "powerupMagnet", "powerupRage", "powerupShield", "bikePickup", "rageCharged" }) FirstTimeManager.instance.mark(key);
+		Application.LoadLevel("gameplay");
+		EngineLoop.Step(1f / 30);
+		Assert.True(GameScene.Run(SocialManager.Instance, SocialManager.Instance.Login(new Social.FBWrapper.FBRequestResult())));
+		Assert.True(Play(() => GameManager.instance.GameStarted, 3));
+		PlayerManager.instance.minusGem(5);
+		var gm = GameManager.instance;
+		gm.mGangLeader.transform.position = gm.mHero.transform.position - new Vector3(0.6f, 0, 0);
+		var yes = ReviveManager.instance.mReviveBackgroundTransform.Find("YesButton").gameObject;
+		Assert.True(Play(() => yes.activeInHierarchy && yes.GetComponent<Collider2D>().enabled, 8));
+		Assert.Null(Player.Tap("ReviveManager", "onReviveClicked"));
+		EngineLoop.Run(2f);
+		Assert.Null(Player.Tap("ReviveManager", "onOpenStoreClicked"));
+		var store = InGameStoreController.instance;
+		Assert.True(TestEnv.RunUntil(() => store.mStoreMenu.activeSelf, 2));
+		EngineLoop.Run(0.5f);
+
+		var rows = store.mStoreItemHolderTransform.GetComponentsInChildren<StoreItem>();
+		Assert.Equal(new[] { ("20 Gems", "$0.99"), ("120 Gems", "$4.99"), ("300 Gems", "$9.99") }, rows.Select(r => (r.mTextMeshName.text, r.mTextMeshPurchaseButton.text)));
+		Assert.Equal("0 " + Convert.ToChar(182), store.mTextMeshGem.text);
+		Assert.Null(Player.Tap("StoreItem", "onPurchaseClicked", "1"));
+		Assert.True(store.mInputBlockGO.activeSelf);
+		EngineLoop.Step(1f / 30);
+		Assert.False(store.mInputBlockGO.activeSelf);
+		Assert.Equal(0, PlayerManager.instance.gem);
+
+		Assert.Null(Player.Tap("InGameStoreController", "onBackButtonClicked"));
+		EngineLoop.Step(1f / 30);
+		Assert.False(store.mStoreMenu.activeSelf);
+		Assert.False(ReviveManager.instance.mPopupTransform.gameObject.activeSelf);
+		Assert.Null(Player.Tap("ReviveManager", "onReviveClicked"));
+		Assert.True(ReviveManager.instance.mPopupTransform.gameObject.activeSelf);
+	}
 }
