@@ -711,11 +711,14 @@ public static partial class Scenes
 
 	static void BuildProgress(Transform ui)
 	{
+		// The handler turns its own object off when it wakes: the overlay and icon it shows live beside it.
 		var go = Go("ProgressHandler", ui);
 		var p = go.AddComponent<ProgressHandler>();
-		p.mBlackOverlay = Sprite(go.transform, "BlackOverlay", "black");
+		p.mBlackOverlay = Sprite(ui, "ProgressOverlay", "black");
 		p.mBlackOverlay.color = new Color(0, 0, 0, 0);
-		p.mProgressIcon = Sprite(go.transform, "ProgressIcon", "progress icon");
+		p.mProgressIcon = Sprite(ui, "ProgressIcon", "progress icon");
+		p.mBlackOverlay.gameObject.SetActive(false);
+		p.mProgressIcon.gameObject.SetActive(false);
 	}
 
 	static void BuildAds(Transform ui)
