@@ -164,6 +164,25 @@ public class RunTests
 		Assert.Equal(10f, Hero._RigidBody.velocity.x, 0);
 	}
 
+	// Each hero's super (HeroInfo's foot prefab) reaches a bandit ahead: Slash's wave, Aman's clone strike,
+	// Kulat's thorns after an attack, QiQi's homing shots.
+	[Theory]
+	[InlineData("SeriGala")]
+	[InlineData("Aman")]
+	[InlineData("Kulat")]
+	[InlineData("QiQi")]
+	public void Super_EachHerosSuperKillsTheBanditAhead(string character)
+	{
+		StartRun(character);
+		Gm.increaseRage(1);
+		Spawn("Bandit", 4);
+		Assert.Null(Player.Tap("GameplayControls", "super"));
+		Assert.True(Play(() => Time.timeScale == 1, 2));
+		if (character == "Kulat") Assert.Null(Player.Tap("GameplayControls", "attack"));
+		Assert.True(Play(() => Gm.EnemiesKilled == 1, 3));
+		Assert.Equal(1, Gm.SuperExecuted);
+	}
+
 	[Fact]
 	public void EndOfRun_DeathReviveOfferDeclinedGameOverThenMainMenu()
 	{
