@@ -2,7 +2,6 @@
 // chase camera under it), the HUD under a UI camera that rides with the chase camera, the revive, in-game
 // store, hint, dialogue and game-over panels, and the buttons the player taps.
 using System;
-using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using static Build;

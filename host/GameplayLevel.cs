@@ -1,7 +1,6 @@
 // The run's level: ground, coins, pickups, destructibles, traps, bandits and the gang, and the level
 // sequences LevelManager streams (plain stretches; the later ones come in with the difficulty).
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 using static Build;
 
