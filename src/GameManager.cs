@@ -480,6 +480,7 @@ public class GameManager : MonoBehaviour
 
         mChaseCam.transform.parent = myTransform;
 
+        AdsManager.instance.onGameOver(); AdsManager.instance.showGameOverAds();
         if (EvtOnGameOver != null)
             EvtOnGameOver();
     }
