@@ -480,7 +480,8 @@ public class GameManager : MonoBehaviour
 
         mChaseCam.transform.parent = myTransform;
 
-        AdsManager.instance.onGameOver(); AdsManager.instance.showGameOverAds();
+        AdsManager.instance.onGameOver();
+        AdsManager.instance.showGameOverAds();
         if (EvtOnGameOver != null)
             EvtOnGameOver();
     }
