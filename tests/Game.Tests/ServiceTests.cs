@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
-using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -120,59 +118,5 @@ public class ServiceTests : GameTest
 		EngineLoop.Run(0.6f);
 		Assert.False(screen.mTalvirioFenroRiaLoginGO.activeSelf);
 		Assert.Equal(600f, error.transform.localPosition.y, 2);
-	}
-
-	// Analytics opens a session at start, records each screen entered, and closes the session at quit,
-	// as hits to the collector address in its settings.
-	[Fact]
-	public void Analytics_SessionAndScreenViewsReachTheCollector()
-	{
-		TestEnv.Fresh();
-		GameScene.Analytics();
-		string cid = PlayerPrefs.GetString("GAClientId");
-		var screen = GameScene.PartnerLogin(GameScene.Core());
-		EngineLoop.Step(1f / 30);
-		screen.OnMenuEnter();
-		Application.Quit();
-		EngineLoop.Step(1f / 30);
-
-		List<JsonNode> hits = null;
-		using var http = new HttpClient();
-		Assert.True(GameScene.Until(() =>
-		{
-			hits = http.GetStringAsync(TestEnv.ServerUrl + "collect/hits").Result.Split('\n')
-				.Where(l => l.Length > 0).Select(l => JsonNode.Parse(l)).Where(h => (string)h["cid"] == cid).ToList();
-			return hits.Count >= 3;
-		}));
-		Assert.All(hits, h => Assert.Equal("UA-00000000-1", (string)h["tid"]));
-		Assert.Contains(hits, h => (string)h["t"] == "pageview" && (string)h["sc"] == "start");
-		Assert.Contains(hits, h => (string)h["t"] == "screenview" && (string)h["cd"] == "TalvirioFenroRiaLogin");
-		Assert.Contains(hits, h => (string)h["t"] == "pageview" && (string)h["sc"] == "end");
-	}
-
-	// The start-game placement shows an interstitial every third start; it opens, closes on a later frame
-	// and is cached again.
-	[Fact]
-	public void Ads_StartGameInterstitialEveryThirdStartOpensAndCloses()
-	{
-		TestEnv.Fresh();
-		var ads = GameScene.Make<AdsManager>("AdsManager");
-		EngineLoop.Step(1f / 30);
-		var data = ads.mAdsDataDictionary[ads.mStartGamePlacement];
-		int shown = 0, closed = 0;
-		data.EvtOnShowAds += () => shown++;
-		data.EvtOnCloseAds += () => closed++;
-		Assert.True(data.mAdsInCache);
-
-		ads.showStartGameAds();
-		ads.showStartGameAds();
-		Assert.Equal(0, shown);
-		ads.showStartGameAds();
-		Assert.Equal(1, shown);
-		Assert.Equal(0, closed);
-		Assert.False(data.mAdsInCache);
-		EngineLoop.Run(0.1f);
-		Assert.Equal(1, closed);
-		Assert.True(data.mAdsInCache);
 	}
 }

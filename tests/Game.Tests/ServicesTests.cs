@@ -159,7 +159,7 @@ public class ServicesTests : GameTest
 		Assert.True(data.mAdsInCache);
 	}
 
-	// Job 26: the menu's analytics: the session, each screen entered and an event the menu tracks reach the collector.
+	// Job 26: the menu's analytics: the session (opened at start, closed at quit), each screen entered and an event the menu tracks reach the collector.
 	[Fact]
 	public void Analytics_MenuScreensAndItsEventReachTheCollector()
 	{
@@ -167,15 +167,17 @@ public class ServicesTests : GameTest
 		string cid = PlayerPrefs.GetString("GAClientId");
 		MenuHost.Tap("CoreController", "OpenTalvirioGoLink", settle: 0.1f);
 		Assert.Equal(MenuHost.Find<CoreController>().mTalvirioGoURL, EngineLoop.LastOpenedURL);
+		Application.Quit();
+		EngineLoop.Step(1f / 30);
 		List<JsonNode> hits = null;
 		using var http = new HttpClient();
 		MenuHost.Until(() =>
 		{
 			hits = http.GetStringAsync(TestEnv.ServerUrl + "collect/hits").Result.Split('\n').Where(l => l.Length > 0)
 				.Select(l => JsonNode.Parse(l)).Where(h => (string)h["cid"] == cid).ToList();
-			return hits.Count >= 4;
+			return hits.Count >= 5;
 		});
-		Assert.Equal(new[] { "event Counter Talvirio Go Clicked", "pageview start", "screenview Home Menu", "screenview Main Menu" },
+		Assert.Equal(new[] { "event Counter Talvirio Go Clicked", "pageview end", "pageview start", "screenview Home Menu", "screenview Main Menu" },
 			hits.Select(h => string.Join(" ", new[] { "t", "sc", "cd", "ec", "ea" }.Select(k => (string)h[k]).Where(v => v != null))).OrderBy(h => h, StringComparer.Ordinal));
 	}
 
