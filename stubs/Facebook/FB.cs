@@ -129,6 +129,11 @@ public sealed class FB
 				answerData(callback, scores);
 				return;
 			case "GET me/friends":
+				var friends = new List<object>();
+				foreach (string id in (Environment.GetEnvironmentVariable("GAME_FB_FRIENDS") ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+					friends.Add(new Dictionary<string, object> { { "id", id.Trim() }, { "installed", true } });
+				answerData(callback, friends);
+				return;
 			case "GET me/apprequests":
 				answerData(callback, new List<object>());
 				return;
@@ -142,7 +147,7 @@ public sealed class FB
 		answer(callback, new Dictionary<string, object> { { "id", localUserId + "_" + (++sPostCount) } });
 	}
 
-	/// <summary>The local user has no friends, so a request goes only to the ids given.</summary>
+	/// <summary>A request goes only to the ids given.</summary>
 	public static void AppRequest(string message, string[] to, List<object> filters, string[] excludeIds, int? maxRecipients, string data, string title, FacebookDelegate callback)
 	{
 		answer(callback, new Dictionary<string, object> { { "request", (++sPostCount).ToString() }, { "to", new List<object>(to ?? new string[0]) } });
