@@ -122,6 +122,7 @@ namespace UnityEngine
             Application.m_LoadedLevel = SceneIndex(name);
             Time.m_LevelLoadTime = Time.time;
             try { s_Scenes[name](); } catch (Exception e) { Messages.Report(e); }
+            Scene.FlushDestroys();
             SendToAll("OnLevelWasLoaded", Application.m_LoadedLevel);
             if (op != null) op.m_Done = true;
         }
