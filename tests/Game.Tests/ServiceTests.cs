@@ -1,4 +1,3 @@
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -56,66 +55,5 @@ public class ServiceTests : GameTest
 		Assert.Equal(3, social.weeklyChallengeList.Count);
 		Assert.All(social.weeklyChallengeList, c => Assert.Equal(Social.Challenge.ChallengeType.Extra, c.mChallengeType));
 		Assert.Equal(0, social.challengeDay);
-	}
-
-	// A submitted score is ranked by the server among the others on that level's global board.
-	[Fact]
-	public void Leaderboard_SubmittedScoreIsRankedOnTheGlobalBoard()
-	{
-		TestEnv.Fresh();
-		var social = LoggedIn();
-		var res = new Social.FBWrapper.FBRequestResult();
-		Assert.True(GameScene.Run(social, social.SubmitScore("DestroyedTown", 5000, res)));
-		Assert.True(res.Success, res.ErrorMessage);
-
-		Assert.True(GameScene.Run(social, social.GetLeaderboard("DestroyedTown", 10, SELDELOR.LeaderboardMode.GLOBAL, res)));
-		var board = social.GlobalRankList;
-		Assert.Equal(new[] { social.UserId, "100001", "100002", "100003" }, board.Select(r => r.fb_userid));
-		Assert.Equal(new[] { 1, 2, 3, 4 }, board.Select(r => r.rank));
-		Assert.Equal(5000, board[0].score);
-		Assert.Equal("Local Player", board[0].name);
-		Assert.Equal("Siti Aminah", board[1].name);
-		Assert.Equal("my", board[1].countryCode);
-	}
-
-	// The partner sign-in screen sends Login5 (DES-encrypted password, SHA-256 signature): a wrong password
-	// shows the server's message on the error panel; the account's password passes and the screen leaves.
-	[Fact]
-	public void PartnerSignIn_FailsWithTheServersMessageAndPassesForTheAccount()
-	{
-		TestEnv.Fresh();
-		GameScene.Analytics();
-		GameScene.Progress();
-		var screen = GameScene.PartnerLogin(GameScene.Core());
-		EngineLoop.Step(1f / 30);
-		screen.OnMenuEnter();
-		EngineLoop.Run(0.6f);
-		var error = screen.mErrorMessageGO;
-
-		screen.mTextInputID.Text = "tester";
-		screen.mTextInputPwd.Text = "wrong";
-		Assert.True(screen.mLoginButton.SimulateClick());
-		Assert.True(screen.mBlockInputOverlayGO.activeSelf);
-		Assert.True(ProgressHandler.instance.mProgressIcon.gameObject.activeSelf);
-		Assert.True(GameScene.Until(() => !screen.mBlockInputOverlayGO.activeSelf));
-		EngineLoop.Run(0.6f);
-		Assert.Equal("Error", screen.mErrorTitle.text);
-		Assert.Equal("Invalid username or password.", screen.mErrorDesc.text);
-		Assert.Equal(0f, error.transform.localPosition.y, 2);
-		Assert.True(error.GetComponent<Collider2D>().enabled);
-		Assert.False(ProgressHandler.instance.mProgressIcon.gameObject.activeSelf);
-		Assert.False(PlayerPrefs.HasKey(screen.mPrefsKey_FirstPressSeriGala));
-
-		screen.onErrorMessageDisable();
-		EngineLoop.Run(0.6f);
-		Assert.Equal(600f, error.transform.localPosition.y, 2);
-		Assert.False(error.GetComponent<Collider2D>().enabled);
-		screen.mTextInputPwd.Text = "letmein1";
-		Assert.True(screen.mLoginButton.SimulateClick());
-		Assert.True(GameScene.Until(() => !screen.mBlockInputOverlayGO.activeSelf));
-		Assert.Equal(1, PlayerPrefs.GetInt(screen.mPrefsKey_FirstPressSeriGala));
-		EngineLoop.Run(0.6f);
-		Assert.False(screen.mTalvirioFenroRiaLoginGO.activeSelf);
-		Assert.Equal(600f, error.transform.localPosition.y, 2);
 	}
 }

@@ -18,14 +18,7 @@ public static class GameScene
 		return c;
 	}
 
-	public static GameObject Go(Transform parent, string name)
-	{
-		var go = new GameObject(name);
-		go.transform.parent = parent;
-		return go;
-	}
-
-	public static T Part<T>(Transform parent, string name) where T : Component { return Go(parent, name).AddComponent<T>(); }
+	public static T Part<T>(Transform parent, string name) where T : Component { return Build.Go(name, parent).AddComponent<T>(); }
 
 	// Steps the loop (a frame of 1/30 s every 2 ms of real time) until the condition holds; for waits on the network.
 	public static bool Until(Func<bool> done, float realSeconds = 15f)
@@ -112,13 +105,13 @@ public static class GameScene
 			var t = c.transform;
 			c.mCore = core;
 			c.mAnalyticsViewName = "TalvirioFenroRiaLogin";
-			c.mTalvirioFenroRiaLoginGO = Go(t, "Panel");
-			c.mErrorMessageGO = Go(t, "ErrorMessage");
+			c.mTalvirioFenroRiaLoginGO = Build.Go("Panel", t);
+			c.mErrorMessageGO = Build.Go("ErrorMessage", t);
 			c.mErrorMessageGO.AddComponent<BoxCollider2D>();
 			c.mErrorMessageGO.transform.localPosition = new Vector3(0, 600, 0);
 			c.mErrorTitle = Part<tk2dTextMesh>(c.mErrorMessageGO.transform, "Title");
 			c.mErrorDesc = Part<tk2dTextMesh>(c.mErrorMessageGO.transform, "Desc");
-			c.mBlockInputOverlayGO = Go(t, "BlockInput");
+			c.mBlockInputOverlayGO = Build.Go("BlockInput", t);
 			var panel = c.mTalvirioFenroRiaLoginGO.transform;
 			c.mTextInputID = Part<tk2dUITextInput>(panel, "ID");
 			c.mTextInputPwd = Part<tk2dUITextInput>(panel, "Password");

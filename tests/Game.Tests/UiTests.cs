@@ -12,14 +12,14 @@ public class UiTests : GameTest
 			var go = new GameObject("Toaster");
 			go.AddComponent<tk2dCameraAnchor>();
 			var toaster = go.AddComponent<Toaster>();
-			toaster.mTarget = GameScene.Go(go.transform, "Target").transform;
+			toaster.mTarget = Build.Go("Target", go.transform).transform;
 			toaster.mHidePosition = new Vector3(0, 300, 0);
 			toaster.mToastEaseDuration = 0.5f;
 			toaster.mToastStayDuration = 1f;
 			toaster.mToastLayoutList = new System.Collections.Generic.List<Toaster.ToastLayout>();
 			foreach (string name in new[] { "Icon", "OnlyText" })
 			{
-				var layout = new Toaster.ToastLayout { mLayoutGO = GameScene.Go(toaster.mTarget, name) };
+				var layout = new Toaster.ToastLayout { mLayoutGO = Build.Go(name, toaster.mTarget) };
 				var t = layout.mLayoutGO.transform;
 				layout.mTitle = GameScene.Part<tk2dTextMesh>(t, "Title");
 				layout.mLabel = GameScene.Part<tk2dTextMesh>(t, "Label");
