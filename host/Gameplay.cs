@@ -2,6 +2,7 @@
 // chase camera under it), the HUD under a UI camera that rides with the chase camera, the revive, in-game
 // store, hint, dialogue and game-over panels, and the buttons the player taps.
 using System;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using static Build;
@@ -229,6 +230,7 @@ public static partial class Scenes
 		var go = Go("GameOver", hud);
 		var g = go.AddComponent<GameOverPanel>();
 		g.mPanel = Go("Panel", go.transform);
+		g.mMeters = hud.Cast<Transform>().Where(t => t.name.EndsWith("Meter")).Select(t => t.gameObject).ToArray();
 		var p = g.mPanel.transform;
 		Sprite(p, "Frame", "game over background");
 		Text(p, "Title", Loc("UIGameOver"), 0, 2.5f);
@@ -261,10 +263,11 @@ public class GameplayControls : MonoBehaviour
 }
 
 // Shown when the run ends (GameManager.EvtOnGameOver, after the revive was declined or timed out): the
-// run's distance, coins and kills, with restart and main menu; hidden again on restart.
+// run's distance, coins and kills, with restart and main menu, the HUD's meters off meanwhile; hidden again on restart.
 public class GameOverPanel : MonoBehaviour
 {
 	public GameObject mPanel;
+	public GameObject[] mMeters;
 	public tk2dTextMesh mDistance, mCoins, mKills;
 
 	void Start()
@@ -287,7 +290,12 @@ public class GameOverPanel : MonoBehaviour
 		mCoins.text = gm.CoinsCollected.ToString("#,0") + " " + Convert.ToChar(164);
 		mKills.text = gm.EnemiesKilled.ToString("#,0");
 		mPanel.SetActive(true);
+		foreach (GameObject meter in mMeters) meter.SetActive(false);
 	}
 
-	void hide() { mPanel.SetActive(false); }
+	void hide()
+	{
+		mPanel.SetActive(false);
+		foreach (GameObject meter in mMeters) meter.SetActive(true);
+	}
 }

@@ -65,7 +65,8 @@ public static class Player
 	}
 
 	// Does what a tap on the item wired to Type.method does: a group's toggle by index, a toggle, a button
-	// (the arg picks one of several); with nothing wired, the handler is called as the code's own events do.
+	// (the arg picks one of all wired to it, in order, tappable or not); with nothing wired, the handler is called
+	// as the code's own events do.
 	public static string Tap(string type, string method, string arg = null)
 	{
 		bool hasIndex = int.TryParse(arg, out int index);
@@ -80,9 +81,9 @@ public static class Player
 		var items = All<tk2dUIItem>().Where(i => Targets(i.sendMessageTarget, type) && i.SendMessageOnClickMethodName == method).ToList();
 		if (items.Count > 0)
 		{
-			var shown = items.Where(i => Tappable(i) == null).ToList();
-			if (shown.Count == 0) return "not tappable (" + Tappable(items[0]) + ")";
-			return Click(shown[Math.Clamp(index, 0, shown.Count - 1)]);
+			if (hasIndex) return Click(items[Math.Clamp(index, 0, items.Count - 1)]);
+			var shown = items.FirstOrDefault(i => Tappable(i) == null);
+			return shown != null ? Click(shown) : "not tappable (" + Tappable(items[0]) + ")";
 		}
 		var target = Object.FindObjectsOfType<MonoBehaviour>().FirstOrDefault(c => c.GetType().Name == type);
 		if (target == null) return "no active " + type;

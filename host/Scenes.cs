@@ -448,7 +448,7 @@ public static partial class Scenes
 		tu.mTextList = new List<GameObject>();
 		for (int i = 0; i < 5; i++)
 		{
-			tu.mPageList.Add(Sprite(tu.mPageBase.transform, "PageDot" + i, null, -80 + i * 40, 0));
+			tu.mPageList.Add(Sprite(tu.mFrame.transform, "PageDot" + i, null, -80 + i * 40, -200));
 			var page = Go("Page" + (i + 1), tu.mFrame.transform, 0, 0, false);
 			Sprite(page.transform, "Picture", "tutorial " + (i + 1), 0, 40);
 			Text(page.transform, "Text", "TutorialPage" + (i + 1), 0, -120);
@@ -555,7 +555,14 @@ public static partial class Scenes
 		a.mAchievementContainerSizer = Go("Achievements", a.mScrollArea.contentContainer.transform).AddComponent<tk2dUILayoutContainerSizer>();
 		a.mStatsContainerSizer = Go("Stats", a.mScrollArea.contentContainer.transform).AddComponent<tk2dUILayoutContainerSizer>();
 		a.mScrollBar = Go("ScrollBar", panel, 480, 0);
-		a.mItemPrefab = Row<AchievementContent>("AchievementRow");
+		// The bar's sprites and text go with the bar, which rows without progress hide.
+		a.mItemPrefab = Row<AchievementContent>("AchievementRow", (c, row) =>
+		{
+			var bar = (c.mProgressBarGO = Go("mProgressBarGO", row)).transform;
+			c.mSprite = Sprite(bar, "mSprite", null);
+			c.mOverlay = Sprite<tk2dClippedSprite>(bar, "mOverlay", null);
+			c.mProgressText = Text(bar, "mProgressText");
+		});
 		a.mStatPrefab = Row<StatContent>("StatRow");
 		a.mStatItemCount = 22;
 	}
@@ -576,8 +583,8 @@ public static partial class Scenes
 		s.mStoreItemHolderTransform = Go("Items", s.mScrollableAreaTransform).transform;
 		s.mScrollableArea.contentContainer = s.mStoreItemHolderTransform.gameObject;
 		s.mContainerSizer = s.mStoreItemHolderTransform.gameObject.AddComponent<tk2dUILayoutContainerSizer>();
-		s.mContainerSizer.spacing = 90;
-		s.mInputBlockGO = Go("InputBlock", t);
+		s.mContainerSizer.spacing = 80;
+		s.mInputBlockGO = Sprite(t, "InputBlock", "black").gameObject;
 		s.mStoreItemPrefab = Row<StoreItem>("StoreRow", (item, p) =>
 		{
 			var buy = Button(p, "PurchaseButton", item, "onPurchaseClicked", null, 350, 0);

@@ -14,7 +14,7 @@ public class AdsManager :MonoBehaviour
 		public bool mForceShowAds;
 		public bool mAdsInCache;
 
-		private int mIntervalCounter;
+		public int mIntervalCounter;
 
 		public System.Action EvtOnShowAds;
 		public System.Action EvtOnCloseAds;
@@ -113,7 +113,10 @@ public class AdsManager :MonoBehaviour
 
 	public void addAdsData(AdsData adsData)
 	{
-		// A screen loaded again (the menu after a run) registers its placement anew, replacing the old one.
+		// A screen loaded again (the menu after a run) registers its placement anew, replacing the old one
+		// but keeping its count.
+		AdsData old;
+		if(mAdsDataDictionary.TryGetValue(adsData.mPlacement, out old)) adsData.mIntervalCounter = old.mIntervalCounter;
 		mAdsDataDictionary[adsData.mPlacement] = adsData;
 	}
 

@@ -80,7 +80,7 @@ public class GameManager : MonoBehaviour
     IEnumerator achievementChecker()
     {
         // Stops after the hero dies, because notifyHeroDied sets mEndGameTime to a finite value;
-        // resetStats starts a new loop on restart.
+        // resetStats starts a new loop on restart, onHeroRevive on a revive.
         while (mEndGameTime == float.PositiveInfinity)
         {
             // Achievement rules and the social validation alternate, so each runs once every two
@@ -401,6 +401,9 @@ public class GameManager : MonoBehaviour
     public void onHeroRevive()
     {
         onRevive();
+        TimeSinceGameStarted += Time.time - mEndGameTime;
+        mEndGameTime = float.PositiveInfinity;
+        StartCoroutine(achievementChecker());
         
         if (EvtOnHeroRevive != null)
         {
@@ -449,8 +452,8 @@ public class GameManager : MonoBehaviour
 
     public void notifyHeroDied()
     {
-        // Freezes the run clock and ends the achievement loop; stats stay readable until the next
-        // restart.
+        // Freezes the run clock and ends the achievement loop until a revive; stats stay readable
+        // until the next restart.
         mEndGameTime = Time.time;
 
         if (EvtOnHeroDied != null)

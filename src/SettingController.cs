@@ -50,7 +50,7 @@ public class SettingController : BaseController
 		// before the screen is shown.
 		if(!GlobalSettings.instance.mSound) {
 			mMusicButton.IsOn = false;
-			ToggleMusicClicked(mMusicButton);
+			mMusicToggle.SetSprite("Checkbox_unticked");
 		}
 		
 		UpdateFBButtonLabel();

@@ -146,6 +146,7 @@ public class TalvirioFenroRiaLoginController : BaseController
 		{
 			loginSuccess();
 			OnMenuExit();
+			mCharacterSelectionController.isEnabled = true;
 		}else
 		{
 			loginFail(errorTitle, errorDesc);

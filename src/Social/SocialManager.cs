@@ -415,6 +415,8 @@ namespace Social
 			FBUser user = mFBManager.FBUser;
 			SELDELOR.QueryResult queryResult = new SELDELOR.QueryResult();
 			yield return StartCoroutine( SELDELOR.LeaderboardQuery.Instance.register(user.UserId, name, string.Empty, "USERNAME_IS_DEPRECATED", user.Gender, user.Locale, user.Email, queryResult) );
+			user.FirstName = name;
+			user.LastName = string.Empty;
 		}
 		
 		public bool mIgnoreShareDateTime;

@@ -77,6 +77,10 @@ public class EconTests : GameTest
 		Assert.Equal(5, Convert.ToInt32(SecuredPlayerPrefs.getHashtable("UpgradeStatus", null)["Shield"]));
 		Assert.All(Enumerable.Range(1, 5), i => Assert.True(EconMenu.FBHas(EconMenu.Ach + "ach_upgrade_shield_" + i + ".html")));
 		Assert.False(EconMenu.FBHas(EconMenu.Ach + "ach_upgrade_rage_1.html"));
+		PlayerManager.instance.addCoin(5000);
+		MenuHost.Tap("CoreController", "BackButtonClicked", settle: 3f);
+		MenuHost.Tap("UpgradeController", "onUpgradeButtonClick", settle: 3f);
+		Assert.Equal("not tappable (disabled)", Player.Tap("UpgradeItem", "onUpgradeClicked", "0"));
 
 		MenuHost.Restart();
 		EconMenu.Open(facebook: true);

@@ -86,6 +86,7 @@ public class MenuTests : GameTest
 		MenuHost.Tap("HomeMenuController", "StartGameOffline", settle: 5f);
 		MenuHost.Tap("MainMenuController", "OptionButtonClicked", settle: 5f);
 		Assert.Contains("<tap SettingController ToggleMusicClicked> (off)", MenuHost.Screen());
+		Assert.Contains("[Checkbox_unticked]", MenuHost.Screen());
 	}
 
 	[Fact]
@@ -113,6 +114,10 @@ public class MenuTests : GameTest
 			var registered = new SELDELOR.QueryResult();
 			Assert.True(GameScene.Run(Current, SELDELOR.LeaderboardQuery.Instance.isRegistered(id, registered)));
 			Assert.Equal("Siti", ((System.Collections.Hashtable)registered.jsonResponse)["first_name"]);
+			LoadingScreen.loadLevel("main_menu");
+			MenuHost.Run(4f);
+			Assert.IsType<MainMenuController>(Current);
+			Assert.DoesNotContain("\"Change name\"", MenuHost.Screen());
 
 			ChangeNameDialog.Instance.showChangeNameDialog();
 			MenuHost.Run(2f);
@@ -178,6 +183,7 @@ public class MenuTests : GameTest
 		for (int i = 0; i < 3; i++) MenuHost.Tap("TutorialMenuController", "NextButtonClicked", settle: 0.1f);
 		Assert.Contains("[tutorial 4]", MenuHost.Screen());
 		Assert.DoesNotContain("[tutorial page base]", MenuHost.Screen());
+		Assert.Contains("PageDot3: [Current page dot]", MenuHost.Screen());
 		for (int i = 0; i < 2; i++) MenuHost.Tap("TutorialMenuController", "NextButtonClicked", settle: 0.1f);
 		Assert.Contains("[tutorial 1]", MenuHost.Screen());
 		MenuHost.Tap("TutorialMenuController", "PrevButtonClicked", settle: 0.1f);

@@ -249,7 +249,9 @@ public class RunTests
 			Assert.Equal(cost + " " + Convert.ToChar(182), Offer());
 			Assert.Null(Player.Tap("ReviveManager", "onReviveClicked"));
 			Assert.True(Play(() => !(Hero is DeadHero), 3));
+			float clock = Gm.TimeElapsedSinceGameStarted;
 			Play(2.5f);
+			Assert.True(Gm.TimeElapsedSinceGameStarted > clock + 2);
 		}
 		Assert.Equal(2, Gm.RevivedCount);
 		Assert.Equal(2, PlayerManager.instance.gem);
@@ -268,6 +270,7 @@ public class RunTests
 		for (int run = 1; run <= 2; run++)
 		{
 			Play(4);
+			Gm.incrementEnemiesKilledCounter();
 			Caught();
 			Assert.True(Play(() => Find("GameOver/Panel") != null, 6));
 			total += Gm.DistanceTraveled;
@@ -275,6 +278,7 @@ public class RunTests
 			Assert.Equal(run, GlobalStats.instance.mTotalPlaythrough);
 			Assert.Null(Player.Tap("GameManager", "restart"));
 			Assert.True(Play(() => Gm.GameStarted, 3));
+			Assert.Equal("0", Text("KillMeter/Count"));
 		}
 		TestEnv.Restart();
 		Assert.Equal(2, GlobalStats.instance.mTotalPlaythrough);

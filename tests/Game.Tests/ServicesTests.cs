@@ -183,18 +183,21 @@ public class ServicesTests : GameTest
 
 	// Job 25, a run's ads: on every third start (StartGameAdsInterval) the menu blocks input and waits for the
 	// start-game ad to close before loading the run; every third game over (EndGameAdsInterval) shows the end-game ad.
-	// The menu loaded again after each run registers its screens' placements anew.
+	// The menu loaded again after each run registers its screens' placements anew, keeping their counts, so character
+	// selection's ad opens on the third start too.
 	[Fact]
 	public void RunAds_EveryThirdStartAndGameOver()
 	{
 		MainMenu();
 		var ads = AdsManager.instance;
-		int starts = 0, ends = 0;
+		int starts = 0, ends = 0, characterAds = 0;
 		ads.mAdsDataDictionary[ads.mStartGamePlacement].EvtOnShowAds += () => starts++;
 		ads.mAdsDataDictionary[ads.mEndGamePlacement].EvtOnShowAds += () => ends++;
 		for (int i = 1; i <= 3; i++)
 		{
+			ads.mAdsDataDictionary[MenuHost.Find<CharacterSelectionController>().mPlacementString].EvtOnShowAds += () => characterAds++;
 			MenuHost.Tap("MainMenuController", "StartButtonClicked", settle: 3f);
+			Assert.Equal(i == 3 ? 1 : 0, characterAds);
 			MenuHost.Tap("CharacterSelectionController", "onCharSelectButtonClicked", settle: 4f);
 			MenuHost.Tap("LevelSelectionController", "onStartButtonClicked", settle: 0f);
 			Assert.Equal(i == 3 ? 1 : 0, starts);

@@ -174,6 +174,7 @@ public class SocialTests : GameTest
 		MenuHost.Tap("MainMenuController", "AchievementButtonClicked", settle: 4f);
 		Assert.Contains("[achievement_coin 1]", MenuHost.Screen());
 		Assert.Contains("\"0 / 1,000\"", MenuHost.Screen());
+		Assert.DoesNotContain("\"0 / 0\"", MenuHost.Screen());
 		GlobalStats.instance.mTotalCoinsCollected = 1000;
 		GlobalStats.instance.save();
 		AchievementRuleHandler.instance.validateActiveAchievments(false);
@@ -219,5 +220,7 @@ public class SocialTests : GameTest
 		MenuHost.Run(2f);
 		Assert.DoesNotContain("Username", MenuHost.Screen());
 		Assert.IsType<CharacterSelectionController>(EconMenu.Current);
+		MenuHost.Tap("CharacterSelectionController", "onCharSelectButtonClicked", settle: 4f);
+		Assert.IsType<LevelSelectionController>(EconMenu.Current);
 	}
 }

@@ -5,45 +5,6 @@ using Xunit;
 // The wallet and the store screen on the catalogue "ApokalipsXAsset" (StoreManager → the store library).
 public class StoreTests : GameTest
 {
-	// The store screen as the menu scene has it, with the row prefab its list instantiates.
-	static StoreController StoreScreen(CoreController core)
-	{
-		var row = EngineLoop.MakePrefab(() =>
-		{
-			var go = new GameObject("StoreItem");
-			go.AddComponent<tk2dUILayout>();
-			var item = go.AddComponent<StoreItem>();
-			item.mStoreItemSprite = GameScene.Part<tk2dSprite>(go.transform, "Icon");
-			item.mTextMeshName = GameScene.Part<tk2dTextMesh>(go.transform, "Name");
-			item.mTextMeshDescription = GameScene.Part<tk2dTextMesh>(go.transform, "Description");
-			var buy = GameScene.Part<tk2dUIItem>(go.transform, "Buy");
-			buy.sendMessageTarget = go;
-			buy.SendMessageOnClickMethodName = "onPurchaseClicked";
-			item.mTextMeshPurchaseButton = GameScene.Part<tk2dTextMesh>(buy.transform, "Price");
-			return go;
-		});
-		return GameScene.Make<StoreController>("StoreController", s =>
-		{
-			var t = s.transform;
-			s.mCore = core;
-			s.mPromptFBLogin = false;
-			s.mStoreMenu = Build.Go("StoreMenu", t);
-			s.mContentGO = Build.Go("Content", t);
-			s.mInputBlockGO = Build.Go("InputBlock", t);
-			s.mBackgroundTransform = Build.Go("Background", s.mStoreMenu.transform).transform;
-			s.mTitleTransform = Build.Go("Title", s.mStoreMenu.transform).transform;
-			s.mCoinIndicatorTransform = Build.Go("Coins", s.mStoreMenu.transform).transform;
-			s.mGemIndicatorTransform = Build.Go("Gems", s.mStoreMenu.transform).transform;
-			s.mTextMeshCoin = GameScene.Part<tk2dTextMesh>(s.mCoinIndicatorTransform, "Text");
-			s.mTextMeshGem = GameScene.Part<tk2dTextMesh>(s.mGemIndicatorTransform, "Text");
-			s.mScrollableArea = GameScene.Part<tk2dUIScrollableArea>(s.mContentGO.transform, "Scroll");
-			s.mScrollableAreaTransform = s.mScrollableArea.transform;
-			s.mContainerSizer = GameScene.Part<tk2dUILayoutContainerSizer>(s.mScrollableAreaTransform, "Items");
-			s.mStoreItemHolderTransform = s.mContainerSizer.transform;
-			s.mStoreItemPrefab = row;
-		});
-	}
-
 	// PlayerManager keeps coins and gems in the store inventory: 5 starting gems given once per profile,
 	// coins added and taken, a take above the balance refused, balances kept across a restart.
 	[Fact]
@@ -70,43 +31,31 @@ public class StoreTests : GameTest
 		Assert.Equal(3, PlayerManager.instance.gem);
 	}
 
-	// The store lists the catalogue's packs with market prices; a purchase blocks the screen until the
-	// market answers: unpaid, it is cancelled and nothing is given; paid, the pack's coins arrive.
+	// The store lists the catalogue's packs with market prices, every row in reach; a purchase blocks the screen
+	// until the market answers: unpaid, it is cancelled and nothing is given; paid, the pack's coins arrive.
 	[Fact]
 	public void MarketPurchase_UnpaidIsCancelledPaidGivesThePack()
 	{
-		TestEnv.Fresh();
-		GameScene.Analytics();
-		GameScene.Progress();
-		GameScene.Store();
-		var screen = StoreScreen(GameScene.Core());
-		EngineLoop.Step(1f / 30);
-		Assert.False(screen.mStoreMenu.activeSelf);
+		EconMenu.MainMenu(facebook: true);
+		MenuHost.Tap("StoreController", "onStoreButtonClick", settle: 5f);
+		var screen = MenuHost.Find<StoreController>();
+		string shown = MenuHost.Screen();
+		Assert.Contains("\"$0.99\"", shown);
+		Assert.Contains("[coin pack 1]", shown);
+		Assert.Contains("\"300 Gems\"", shown);
+		Assert.Contains("\"0 " + Convert.ToChar(164) + "\"", shown);
+		Assert.Contains("\"5 " + Convert.ToChar(182) + "\"", shown);
 
-		screen.OnMenuEnter();
-		var holder = screen.mStoreItemHolderTransform;
-		Assert.True(TestEnv.RunUntil(() => holder.gameObject.activeSelf, 1f));
-		Assert.Equal(6, holder.childCount);
-		var row = holder.GetChild(0).GetComponent<StoreItem>();
-		Assert.Equal("coin_pack_5000", row.mData.mItemId);
-		Assert.Equal("$0.99", row.mTextMeshPurchaseButton.text);
-		Assert.Equal("coin pack 1", row.mStoreItemSprite.CurrentSprite.name);
-		Assert.Equal("gem pack 2", holder.GetChild(5).GetComponent<StoreItem>().mStoreItemSprite.CurrentSprite.name);
-		Assert.StartsWith("0 ", screen.mTextMeshCoin.text);
-		Assert.StartsWith("5 ", screen.mTextMeshGem.text);
-		var buy = row.transform.Find("Buy").GetComponent<tk2dUIItem>();
-
-		Assert.True(buy.SimulateClick());
+		Assert.Null(Player.Tap("StoreItem", "onPurchaseClicked", "5"));
 		Assert.True(screen.mInputBlockGO.activeSelf);
-		Assert.True(TestEnv.RunUntil(() => !screen.mInputBlockGO.activeSelf, 1f));
-		Assert.Equal(0, PlayerManager.instance.coin);
-		Assert.StartsWith("0 ", screen.mTextMeshCoin.text);
+		MenuHost.Run(1f);
+		Assert.False(screen.mInputBlockGO.activeSelf);
+		Assert.Equal(5, PlayerManager.instance.gem);
 
 		Soomla.Store.SoomlaStore.BillingStandIn.PayNextPurchase = true;
-		Assert.True(buy.SimulateClick());
-		Assert.True(screen.mInputBlockGO.activeSelf);
-		Assert.True(TestEnv.RunUntil(() => !screen.mInputBlockGO.activeSelf, 1f));
+		MenuHost.Tap("StoreItem", "onPurchaseClicked", "0", settle: 1f);
+		Assert.False(screen.mInputBlockGO.activeSelf);
 		Assert.Equal(5000, PlayerManager.instance.coin);
-		Assert.StartsWith(5000.ToString("#,0") + " ", screen.mTextMeshCoin.text);
+		Assert.Contains("\"5,000 " + Convert.ToChar(164) + "\"", MenuHost.Screen());
 	}
 }
