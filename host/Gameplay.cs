@@ -263,11 +263,13 @@ public class GameplayControls : MonoBehaviour
 }
 
 // Shown when the run ends (GameManager.EvtOnGameOver, after the revive was declined or timed out): the
-// run's distance, coins and kills, with restart and main menu, the HUD's meters off meanwhile; hidden again on restart.
+// run's distance, coins and kills, with restart and main menu, the HUD's shown meters off meanwhile; hidden again on
+// restart, when they come back.
 public class GameOverPanel : MonoBehaviour
 {
 	public GameObject mPanel;
 	public GameObject[] mMeters;
+	GameObject[] mMetersOff = new GameObject[0];
 	public tk2dTextMesh mDistance, mCoins, mKills;
 
 	void Start()
@@ -290,12 +292,13 @@ public class GameOverPanel : MonoBehaviour
 		mCoins.text = gm.CoinsCollected.ToString("#,0") + " " + Convert.ToChar(164);
 		mKills.text = gm.EnemiesKilled.ToString("#,0");
 		mPanel.SetActive(true);
-		foreach (GameObject meter in mMeters) meter.SetActive(false);
+		mMetersOff = mMeters.Where(m => m.activeSelf).ToArray();
+		foreach (GameObject meter in mMetersOff) meter.SetActive(false);
 	}
 
 	void hide()
 	{
 		mPanel.SetActive(false);
-		foreach (GameObject meter in mMeters) meter.SetActive(true);
+		foreach (GameObject meter in mMetersOff) meter.SetActive(true);
 	}
 }

@@ -279,6 +279,7 @@ public class RunTests
 			Assert.Null(Player.Tap("GameManager", "restart"));
 			Assert.True(Play(() => Gm.GameStarted, 3));
 			Assert.Equal("0", Text("KillMeter/Count"));
+			Assert.Null(Find("HUD/BikeMeter"));
 		}
 		TestEnv.Restart();
 		Assert.Equal(2, GlobalStats.instance.mTotalPlaythrough);
