@@ -57,7 +57,7 @@ public class AchievementData {
 	/// Excluded from serialization, so the earned state never comes from the XML file and starts
 	/// false on every load.
 	/// </summary>
-	[NonSerialized]public bool mEarned = false;	//earned status
+	[NonSerialized][XmlIgnore]public bool mEarned = false;	//earned status
 
 	public RuleType mRuleType;
 	public string mTargetValue;

@@ -14,6 +14,11 @@ public class AchievementRuleHandler
 	
 	#endregion
 
+	/// <summary>
+	/// The social manager the rules and the logout listener were set up with (null if none existed yet).
+	/// </summary>
+	private SocialManager mSocialManager;
+
 	#region Constructor 
 	
 	///	<summary>
@@ -51,7 +56,8 @@ public class AchievementRuleHandler
 	{
 		get 
 		{
-			if (sAchievementRuleHandler == null) {
+			// Built again when the social manager is not the one it was built with, e.g. none existed yet.
+			if (sAchievementRuleHandler == null || sAchievementRuleHandler.mSocialManager != SocialManager.Instance) {
 				sAchievementRuleHandler = new AchievementRuleHandler ();
 			}
 			return sAchievementRuleHandler; 

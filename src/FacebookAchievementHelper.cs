@@ -71,14 +71,18 @@ public class FacebookAchievementHelper
 		try
 		{	
 			HttpWebRequest myReq = (HttpWebRequest)WebRequest.Create(getFacebookAchievementUrl);
-			HttpWebResponse myResp = (HttpWebResponse)myReq.GetResponse();
-			// Any status other than 200 is treated as failure, and exceptions are logged and
-			// swallowed.
-			if ((int)myResp.StatusCode == 200) {
-				Stream respStream = myResp.GetResponseStream();
-				StreamReader respReader = new StreamReader(respStream);
-				responseString = respReader.ReadToEnd();
-				return true;
+			// The response is disposed on every path, which closes its stream and frees the
+			// connection.
+			using(HttpWebResponse myResp = (HttpWebResponse)myReq.GetResponse())
+			{
+				// Any status other than 200 is treated as failure, and exceptions are logged and
+				// swallowed.
+				if ((int)myResp.StatusCode == 200) {
+					Stream respStream = myResp.GetResponseStream();
+					using(StreamReader respReader = new StreamReader(respStream))
+						responseString = respReader.ReadToEnd();
+					return true;
+				}
 			}
 		}
 		catch(Exception e)
@@ -131,17 +135,20 @@ public class FacebookAchievementHelper
 			string url = addFacebookAchievementUrl.Replace("{httppath}",myApokalipsxAchievementUrl);
 			HttpWebRequest myReq = (HttpWebRequest)WebRequest.Create(url);
 			myReq.Method = add?mAddAchievementMethod:mDeleteAchievementMethod;
-			HttpWebResponse myResp = (HttpWebResponse)myReq.GetResponse();
-			if ((int)myResp.StatusCode == 200) {
-				Stream respStream = myResp.GetResponseStream();
-				StreamReader respReader = new StreamReader(respStream);
-				string responseString = respReader.ReadToEnd();
-				Debug.Log(responseString);
+			using(HttpWebResponse myResp = (HttpWebResponse)myReq.GetResponse())
+			{
+				if ((int)myResp.StatusCode == 200) {
+					Stream respStream = myResp.GetResponseStream();
+					string responseString;
+					using(StreamReader respReader = new StreamReader(respStream))
+						responseString = respReader.ReadToEnd();
+					Debug.Log(responseString);
 
-				Hashtable hashtable = MiniJsonExtensions.hashtableFromJson(responseString);
-				// The response must contain a boolean "success". If it is missing, the unboxing
-				// cast throws and the method returns false.
-				return (bool) hashtable["success"];
+					Hashtable hashtable = MiniJsonExtensions.hashtableFromJson(responseString);
+					// The response must contain a boolean "success". If it is missing, the unboxing
+					// cast throws and the method returns false.
+					return (bool) hashtable["success"];
+				}
 			}
 		}
 		catch(Exception e)

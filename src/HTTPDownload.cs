@@ -44,7 +44,7 @@ public class HTTPDownload : MonoBehaviour
     {
         // A second copy passes its camera to the existing instance and removes itself; the first
         // one survives scene loads.
-        if (Instance)
+        if (Instance && Instance != this)
         {
             Instance.mCamera = mCamera;
             Destroy(gameObject);
@@ -131,14 +131,17 @@ public class HTTPDownload : MonoBehaviour
         ObjectContainer container = new ObjectContainer();
         yield return StartCoroutine(downloadTexture(filename, container, httpPath));
 
-        // Create tk2dSprite from Texture2D
+        // Create tk2dSprite from Texture2D. A failed download drops its queue entry, so a later
+        // setSprite for the file downloads it again; the queued callbacks are not run.
         if ( container.mObject == null )
         {
+            mLoadingList.Remove(filename);
             yield break;
         }
         Texture2D texture = (Texture2D)container.mObject;
         if (texture == null)
         {
+            mLoadingList.Remove(filename);
             yield break;
         }
 

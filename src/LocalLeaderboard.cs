@@ -67,6 +67,9 @@ public class LocalLeaderboard
 					inserted = true;
 					var newPlayerRank = new PlayerRank(string.Empty, name, i+1, score, string.Empty);
 					rankList.Insert(i, newPlayerRank);
+					// The entries below move down one place.
+					for(int j=i+1;j<rankList.Count;j++)
+						rankList[j].rank = j+1;
 					break;
 				}
 			}

@@ -28,7 +28,7 @@ public class SSOQuery : MonoBehaviour
 	
 	void OnEnable()
 	{
-		if(Instance)
+		if(Instance && Instance != this)
 		{
 			Destroy(gameObject);
 			return;

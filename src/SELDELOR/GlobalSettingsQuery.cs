@@ -21,7 +21,7 @@ namespace SELDELOR
 		/// </summary>
 		void OnEnable()
 		{
-			if(Instance != null)
+			if(Instance != null && Instance != this)
 			{
 				Destroy(gameObject); //the first instance will be used, the rest will be destroyed
 				return ;
@@ -125,6 +125,7 @@ namespace SELDELOR
 			if(www.error != null)
 			{
 				if(result != null) result.setError(ErrorCodes.HTTPError, www.error);
+				www.Dispose();
 				yield break;
 			}
 			
@@ -135,6 +136,7 @@ namespace SELDELOR
 			if(response == null)
 			{
 				if(result != null) result.setError("BAD_JSON_FORMAT", "Bad json format received:\n"+ www.text);
+				www.Dispose();
 				yield break;
 			}
 			
@@ -143,6 +145,7 @@ namespace SELDELOR
 			if((string)response["status"] != ErrorCodes.Success)
 			{
 				if(result != null) result.setError((string)response["status"], (string)response["message"]);
+				www.Dispose();
 				yield break;
 			}
 			
@@ -151,6 +154,7 @@ namespace SELDELOR
 				object jsonResponse = response.ContainsKey("result") ? response["result"] : null;
 				result.setSuccess(jsonResponse);
 			}
+			www.Dispose();
 		}
 		
 		private void disposeWWW(WWW www)

@@ -282,6 +282,10 @@ namespace Social
 
             public IEnumerator updateChallenge()
             {
+                // A second call while one runs leaves the flag to the first, which clears it.
+                if( mIsUpdatingChallenge )
+                    yield break;
+
                 mIsUpdatingChallenge = true;
 
                 yield return SocialManager.Instance.StartCoroutine( _checkServer() );

@@ -243,7 +243,11 @@ namespace Social
 							SELDELOR.LeaderboardQuery.Instance.setFriendList(friendList);
 							
 							if (EvtFBLogin != null) EvtFBLogin();
-						}						
+						} else {
+							res.Success = false;
+							res.ErrorMessage = FBError.DB_FAILED_REG;
+							mFBManager.LogoutFB();
+						}
 					} else {
 						Debug.Log( "GetMe Failed! - " + res.ErrorMessage );
                     	res.Success = false;
@@ -262,6 +266,7 @@ namespace Social
 		}
 
 		public void Logout() {
+			mIsRegistered = false;
 			AchievementManager.desyncFBAchievements();
             mFBManager.LogoutFB();
 			if (EvtFBLogout != null) EvtFBLogout();

@@ -11,7 +11,7 @@ public class BaseTests : GameTest
 		TestEnv.Fresh();
 		var board = new LocalLeaderboard(3);
 		Assert.True(board.shouldCreateNewJson());
-		foreach (int score in new[] { 50, 90, 70, 60 }) board.AddNewScore("DestroyedTown", score, "p" + score);
+		foreach (int score in new[] { 60, 50, 90, 70 }) board.AddNewScore("DestroyedTown", score, "p" + score);
 		board.AddNewScore("DestroyedCity", 10, "c");
 		board.Save();
 		TestEnv.Restart();
@@ -21,6 +21,7 @@ public class BaseTests : GameTest
 		var town = board.getRankList("DestroyedTown");
 		Assert.Equal(new[] { 90, 70, 60 }, town.ConvertAll(r => r.score));
 		Assert.Equal(new[] { "p90", "p70", "p60" }, town.ConvertAll(r => r.name));
+		Assert.Equal(new[] { 1, 2, 3 }, town.ConvertAll(r => r.rank));
 		Assert.Equal(10, board.getRankList("DestroyedCity")[0].score);
 		Assert.Empty(board.getRankList("AbandonedSchool"));
 	}

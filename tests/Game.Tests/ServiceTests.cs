@@ -55,5 +55,12 @@ public class ServiceTests : GameTest
 		Assert.Equal(3, social.weeklyChallengeList.Count);
 		Assert.All(social.weeklyChallengeList, c => Assert.Equal(Social.Challenge.ChallengeType.Extra, c.mChallengeType));
 		Assert.Equal(0, social.challengeDay);
+
+		// Logged out, a login the server can't register fails and leaves Facebook logged out.
+		social.Logout();
+		SELDELOR.LeaderboardQuery.Instance.ServerURL = TestEnv.ServerUrl + "none";
+		var failed = new Social.FBWrapper.FBRequestResult();
+		Assert.True(GameScene.Run(social, social.Login(failed)));
+		Assert.False(failed.Success || social.IsLoggedIn);
 	}
 }

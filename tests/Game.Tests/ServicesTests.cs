@@ -103,12 +103,12 @@ public class ServicesTests : GameTest
 		Assert.Null(dl.getSprite("ads"));
 	}
 
-	// A download the file host refuses is logged with its name; nothing is called back.
+	// A download the file host refuses is logged with its name; nothing is called back; a later load tries again.
 	[Fact]
 	public void HouseAd_MissingImageIsLogged()
 	{
 		TestEnv.Fresh();
-		Downloads();
+		var dl = Downloads();
 		var ads = HouseAd();
 		ads.mAdsImageURL = TestEnv.ServerUrl + "data/none";
 		var log = new StringWriter();
@@ -121,6 +121,10 @@ public class ServicesTests : GameTest
 		}
 		finally { Console.SetError(stderr); }
 		Assert.Null(ads.mSprite.Collection);
+		Assert.True(GameScene.Until(() => dl.mLoadingList.Count == 0));
+		ads.mAdsImageURL = string.Empty;
+		ads.load();
+		Assert.True(GameScene.Until(() => ads.mSprite.Collection != null));
 	}
 
 	static void MainMenu()

@@ -166,11 +166,14 @@ public class SocialTests : GameTest
 
 	// A lifetime stat reaching its target earns the achievement at the run's end check: toasted, sent
 	// to Facebook, and after a restart synced back from there; the achievement screen shows it earned
-	// and the statistics tab shows the stat.
+	// and the statistics tab shows the stat. The rules hold when first looked at before the social manager
+	// exists; one earned just before the app closes is sent at the next start.
 	[Fact]
 	public void Achievements_EarnedFromAStat_SentToFacebookAndSyncedBack_BothTabs()
 	{
-		EconMenu.MainMenu(facebook: true);
+		MenuHost.Fresh();
+		AchievementRuleHandler.instance.validateActiveAchievments(false);
+		EconMenu.Open(facebook: true);
 		MenuHost.Tap("MainMenuController", "AchievementButtonClicked", settle: 4f);
 		Assert.Contains("[achievement_coin 1]", MenuHost.Screen());
 		Assert.Contains("\"0 / 1,000\"", MenuHost.Screen());
@@ -183,10 +186,12 @@ public class SocialTests : GameTest
 		Assert.Contains("\"Coin Collector\"", MenuHost.Screen());
 		MenuHost.Until(() => EconMenu.FBHas(EconMenu.Ach + "ach_coin_1.html"));
 		Assert.False(EconMenu.FBHas(EconMenu.Ach + "ach_distance_1.html"));
+		Social.AchievementManager.EarnAchievement(EconMenu.Ach + "ach_kill_1.html");
 
 		MenuHost.Restart();
 		EconMenu.Open(facebook: true);
 		Assert.True(Social.AchievementList.Single(a => a.mId == EconMenu.Ach + "ach_coin_1.html").mEarned);
+		MenuHost.Until(() => EconMenu.FBHas(EconMenu.Ach + "ach_kill_1.html"));
 		MenuHost.Tap("MainMenuController", "AchievementButtonClicked", settle: 4f);
 		Assert.Contains("[achievement_coin]", MenuHost.Screen());
 		Assert.Contains("[achievement_distance 1]", MenuHost.Screen());

@@ -48,10 +48,10 @@ namespace Social.Achievement
 				yield break;
 
 			var resultSet = social.FBEarnedAchievementIDList;
-			// The remote list overwrites the local flags, so an achievement that is only queued
-			// reads as not earned until its upload succeeds.
+			// The remote list overwrites the local flags; an achievement still queued for upload
+			// stays earned.
 			foreach(var data in mAchievementList)
-				data.mEarned = resultSet.Contains(data.mId);
+				data.mEarned = resultSet.Contains(data.mId) || mPendingAchievementID.Contains(data.mId);
 			
 			//If achievement is earned, but not in facebook. Add to facebook!
 			social.StartCoroutine(submitPendingAchievementsToFBImpl(social));
@@ -117,9 +117,11 @@ namespace Social.Achievement
 			if(achievement == null)
 				yield break;
 			achievement.mEarned = true;
-			// The ID is queued even if the achievement was already earned. It is held in memory
-			// only and reaches storage when the next submission pass runs.
+			// The ID is queued even if the achievement was already earned, and the queue is saved
+			// at once so an earned achievement is still sent after a restart.
 			mPendingAchievementID.Add(id);
+			SecuredPlayerPrefs.setArrayList(PENDING_SAVE_KEY, new ArrayList(mPendingAchievementID));
+			SecuredPlayerPrefs.save();
 		}
 
 		public void EarnAchievement(string id)

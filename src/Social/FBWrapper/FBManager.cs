@@ -278,14 +278,17 @@ namespace Social.FBWrapper
 				int fbScore = 0;
 				FB.API("me/scores", Facebook.HttpMethod.GET, 
 					 result => {	res.Success = !handleFBError(result, res);
-									Hashtable jsonData = result.Text.hashtableFromJson();
-									ArrayList jsonArr = (ArrayList)jsonData["data"];
-									if(res.Success == true && jsonArr.Count > 0)
+									if(res.Success == true)
 									{
-										Hashtable scoreInfo = (Hashtable)jsonArr[0];
-										// MiniJSON-style parsing yields numbers as double, hence
-										// the double cast before the int conversion.
-										fbScore = (int)((double)scoreInfo["score"]);
+										Hashtable jsonData = result.Text.hashtableFromJson();
+										ArrayList jsonArr = (ArrayList)jsonData["data"];
+										if(jsonArr.Count > 0)
+										{
+											Hashtable scoreInfo = (Hashtable)jsonArr[0];
+											// MiniJSON-style parsing yields numbers as double, hence
+											// the double cast before the int conversion.
+											fbScore = (int)((double)scoreInfo["score"]);
+										}
 									}
 										
 									res.Finished = true; 
@@ -293,8 +296,9 @@ namespace Social.FBWrapper
 				while(!res.Finished) yield return null;
 
 				// Success is set to false here with ErrorMessage left unchanged, so a caller
-				// cannot tell a lower score from other failures by message alone.
-				if(fbScore > score)
+				// cannot tell a lower score from other failures by message alone. A failed read of
+				// the stored score stops here too, with its error.
+				if(res.Success == false || fbScore > score)
 				{
 					res.Success = false;
 					yield break;
