@@ -27,6 +27,7 @@ public class AchievementRuleHandler
 	/// </summary>
 	private AchievementRuleHandler()
 	{
+		mSocialManager = SocialManager.Instance;
 
         // Initialize rules.
         if (SocialManager.Instance != null)
