@@ -68,6 +68,12 @@ public class BanditLeft : MonoBehaviour
 		StopCoroutine( "preventBanditDrop" );
 	}
 	
+	private void OnDestroy()
+	{
+		GameManager.instance.EvtOnHeroRevive -= onHeroRevive;
+		GameManager.instance.EvtOnHeroDied -= onHeroDie;
+	}
+	
 	private void setCollider( bool onOff )
 	{
 		foreach( Collider2D collider2D in mColliderList )

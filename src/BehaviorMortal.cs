@@ -31,6 +31,7 @@ public class BehaviorMortal : MonoBehaviour
 		if (mBlinkTweener != null) 
 		{
 			mBlinkTweener.Kill();
+			mImmortalMode = false;
 		}
 	}
 	
@@ -42,8 +43,8 @@ public class BehaviorMortal : MonoBehaviour
 	private IEnumerator immortalForSecondsImp(float sec)
 	{
 		mImmortalMode = true;
-		// The blink tweener is killed in OnDisable as well, in case the object is pooled during
-		// immortality.
+		// The blink tweener is killed and the mode ended in OnDisable as well, in case the object is
+		// pooled during immortality.
 		mBlinkTweener = HotweenHelper.Blink( mSprite, 0.1f, null );
 	
 		yield return new WaitForSeconds(sec);

@@ -79,7 +79,7 @@ public class BehaviorMove : BehaviorBase
 		// gives (1,0).
 		Vector2 forceDirection = target.IsGrounded ? (Vector2) Vector3.Cross (target.FloorNormal, Vector3.forward) : Vector2.right;
 		// Pushing into a wall is skipped unless the wall normal is close to the push direction.
-		if (target.IsWalled && Vector2.Dot(target.WallNormal, forceDirection) < 0.7f) {
+		if (target.IsWalled && Vector2.Dot(target.WallNormal, mMoveRight ? forceDirection : -forceDirection) < 0.7f) {
 			return;
 		}
 

@@ -55,6 +55,9 @@ public class BehaviorSuper : MonoBehaviour {
             return;
         ObjectPool.instance.PoolObject(mSuperBackgroundInstance, true);
         mSuperBackgroundInstance = null;
+        // The banner coroutine stops here, so time resumes and immortality ends as at its end.
+        Time.timeScale = 1f;
+        mMortalBehavior.mImmortalMode = false;
 	}
 
 	protected virtual void onBegin() {

@@ -86,8 +86,9 @@ public class CoinMeter : MonoBehaviour
 			if(Vector2.Distance(c.mTransform.localPosition, targetpos) < mCoinMagnetDistanceThresholdSqr)
 			{
 				mMagnetCoins.Remove(c);
-				// The coin returns to the pool but stays in mActiveCoins and visible; the next
-				// flight is made with another coin.
+				// The coin returns to the pool and stays visible; the next flight pops it again
+				// and flies it on to the meter.
+				CollectionHelper.FastRemove(mActiveCoins, c);
 				mUnusedCoins.Push(c);
 
 				coinFlowToCoinMeter(targetpos);
@@ -101,15 +102,16 @@ public class CoinMeter : MonoBehaviour
 		mText.text = "0";
 		foreach(CoinVisual c in mActiveCoins)
 		{
-			// Pausing keeps the stopped tweens from completing and bumping the count after the
+			// Killing keeps the stopped tweens from completing and bumping the count after the
 			// reset.
 			if(c.mTweener != null)
-				c.mTweener.Pause();
+				c.mTweener.Kill();
 			
 			c.mTransform.gameObject.SetActive(false);
 			mUnusedCoins.Push(c);
 		}
 		mActiveCoins.Clear();
+		mMagnetCoins.Clear();
 	}
 	
 	private CoinVisual getUnusedCoin()

@@ -127,7 +127,7 @@ public class Movable : MonoBehaviour {
 		mRigidBody = rigidbody2D;
 		_Transform = transform;
 		// Handle slopes ...
-		mMaxSlopeAngle = Mathf.Cos((90f - mMaxSlopeAngle) * Mathf.Deg2Rad);
+		mMaxSlopeAngle = Mathf.Cos(mMaxSlopeAngle * Mathf.Deg2Rad);
 
 		if(mFloorCollider == null) {
 			mFloorCollider = collider2D;
@@ -233,13 +233,11 @@ public class Movable : MonoBehaviour {
 		// Find steepest wall object
 		CollisionState wall = null;
 		foreach(CollisionState state in mCollisionStateList) {
-			// Stops at the first side contact, so wall detection depends on the order of the list.
+			// Downward-facing contacts are skipped; the list is in no order.
 			if(state.slope < 0) {
-				// if already not walled by now, it will not walled in the future
-				break;
+				continue;
 			}
-			// Any contact at or below the floor threshold counts as a wall, including flat-ish
-			// ceilings above -1.
+			// Any contact from upright up to the floor threshold counts as a wall.
 			if(state.slope <= mMaxSlopeAngle) {
 				if(wall == null || wall.slope < state.slope) {
 					wall = state;

@@ -71,6 +71,9 @@ public class Projectile : MonoBehaviour {
 		
 		Collider2D[] hitObjects = Physics2D.OverlapAreaAll(mHitBoxStart + center, mHitBoxEnd + center, mAttackMask);
 		foreach(Collider2D co in hitObjects) {
+			// Once returned to the pool it hits nothing more.
+			if(!gameObject.activeSelf)
+				break;
 			// Each object is hit at most once per activation, even if it stays inside the box.
 			if(co.gameObject == gameObject || !co.gameObject.activeSelf || mAttackedObjects.Contains(co.gameObject))
 				continue;

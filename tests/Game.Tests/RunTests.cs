@@ -70,6 +70,8 @@ public class RunTests
 
 	static string Text(string path) { return Find(path).GetComponent<tk2dTextMesh>().text; }
 
+	static int FlyingCoins() { return Find("CoinMeter").GetComponentsInChildren<Transform>().Count(t => t.name == "CoinSample(Clone)"); }
+
 	// The gang leader catches up: only its hit kills the hero.
 	static void Caught()
 	{
@@ -147,6 +149,35 @@ public class RunTests
 		Assert.False(Hero is DeadHero);
 	}
 
+	// A shot that kills the first of two bandits in one place is spent: the second lives.
+	[Fact]
+	public void Shot_KillsOneOfTwoBanditsAndIsSpent()
+	{
+		StartRun("QiQi");
+		Spawn("Bandit", 3);
+		Spawn("Bandit", 3);
+		Assert.Null(Player.Tap("GameplayControls", "attack"));
+		Assert.True(Play(() => Gm.EnemiesKilled == 1, 1));
+		Play(0.2f);
+		Assert.Equal(1, Gm.EnemiesKilled);
+	}
+
+	// A bandit under a roof with a wall at its right is walled, and still comes left at the hero.
+	[Fact]
+	public void Bandit_WalledOnTheRightComesLeftAtTheHero()
+	{
+		StartRun();
+		var bandit = Spawn("Bandit", 12);
+		Play(0.1f);
+		Spawn("Ground", 0).transform.position = bandit.transform.position + new Vector3(-10, 2.3f, 0);
+		Play(0.1f);
+		Spawn("Ground", 0).transform.position = bandit.transform.position + new Vector3(0.35f, 1, 0);
+		Play(0.1f);
+		Assert.True(bandit.GetComponent<Movable>().IsWalled);
+		float x = bandit.transform.position.x;
+		Assert.True(Play(() => bandit.transform.position.x < x - 0.5f, 2));
+	}
+
 	[Fact]
 	public void Rage_FullMeterEnablesTheRageButtonAndTheSuperDashes()
 	{
@@ -162,6 +193,12 @@ public class RunTests
 		Play(0.5f);
 		Assert.True(Hero.GetComponent<BehaviorMortal>().mImmortalMode);
 		Assert.Equal(10f, Hero._RigidBody.velocity.x, 0);
+		// A restart (R) during the next super's banner lets time run again.
+		Assert.True(Play(() => !Gm.mDisableRageRecharge, 6));
+		Gm.increaseRage(1);
+		Assert.Null(Player.Tap("GameplayControls", "super"));
+		Input.PressKey(KeyCode.R);
+		Assert.True(Play(() => Time.timeScale == 1 && Gm.GameStarted, 3));
 	}
 
 	// Each hero's super (HeroInfo's foot prefab) reaches a bandit ahead: Slash's wave, Aman's clone strike,
@@ -206,10 +243,22 @@ public class RunTests
 		buffs.setActiveBuff(PowerupType.CoinMultiplier);
 		Assert.True(Play(() => Gm.CoinsCollected == 10, 3));
 		buffs.setActiveBuff(PowerupType.CoinMagnet);
-		var coin = Spawn(LevelManager.instance.mLevels[0].mStartSequence.transform.Find("Coin").gameObject, 4.5f);
+		var prefab = LevelManager.instance.mLevels[0].mStartSequence.transform.Find("Coin").gameObject;
+		var coin = Spawn(prefab, 4.5f);
 		Play(0.1f);
 		Assert.False(coin.activeSelf);
 		Assert.InRange(coin.transform.position.x - Hero.transform.position.x, 3.5f, 5);
+		// A restart (R) with the next magnet coin in flight: the meter starts from 0, and two coins fly as two.
+		Play(2);
+		Spawn(prefab, 4.5f);
+		Play(0.1f);
+		Input.PressKey(KeyCode.R);
+		Play(1.5f);
+		Assert.Equal("0", Text("CoinMeter/Count"));
+		Spawn(prefab, 1);
+		Spawn(prefab, 1.2f);
+		Assert.True(Play(() => Gm.CoinsCollected == 2, 1));
+		Assert.Equal(2, FlyingCoins());
 	}
 
 	[Fact]
@@ -228,7 +277,9 @@ public class RunTests
 	[Fact]
 	public void Bike_PickedUpThenOneCrashEjectsTheHero()
 	{
-		StartRun();
+		StartRun("SeriGala");
+		// The hero rides off while immortal (as after a revive); on foot again it can be hit.
+		Hero.GetComponent<BehaviorMortal>().immortalForSeconds(2);
 		Spawn(Gm.mRidePickups[0], 2);
 		Assert.True(Play(() => Hero.mType == Movable.Type.Bike, 1));
 		Assert.Equal("1", Text("HUD/BikeMeter/Count"));
@@ -236,6 +287,7 @@ public class RunTests
 		Assert.True(Play(() => Hero.mType == Movable.Type.Foot, 1));
 		Assert.Equal(1, Gm.BikeCrashedCount);
 		Assert.Same(Gm.mChaseCam.mTarget, Hero.transform);
+		Assert.False(Hero.GetComponent<BehaviorMortal>().mImmortalMode);
 	}
 
 	[Fact]
@@ -271,6 +323,7 @@ public class RunTests
 		{
 			Play(4);
 			Gm.incrementEnemiesKilledCounter();
+			Gm.incrementDestructibleDestroyedCounter();
 			Caught();
 			Assert.True(Play(() => Find("GameOver/Panel") != null, 6));
 			total += Gm.DistanceTraveled;
@@ -279,6 +332,7 @@ public class RunTests
 			Assert.Null(Player.Tap("GameManager", "restart"));
 			Assert.True(Play(() => Gm.GameStarted, 3));
 			Assert.Equal("0", Text("KillMeter/Count"));
+			Assert.Equal(0, Gm.DestructibleDestroyed);
 			Assert.Null(Find("HUD/BikeMeter"));
 		}
 		TestEnv.Restart();
