@@ -117,8 +117,7 @@ public class BehaviorHero : BehaviorMortal
 	{
 		// Projectile hits carry only a fraction of their velocity, 0.4 by default, so the blended
 		// push is smaller.
-		handleAttacked( velocity * mHandleAttackedByProjectileVelocityRate, attackerMovable );
-		return true;
+		return handleAttacked( velocity * mHandleAttackedByProjectileVelocityRate, attackerMovable );
 	}
 	
 	public override bool handleAttackedByMelee(Movable attackerMovable)

@@ -159,6 +159,7 @@ public class FirstTimeTutorial : MonoBehaviour
 			
 		mTutorialLabel.text = LanguageManager.Instance.GetTextValue(mTrapSeenPrefix) + "\n";
 		mTutorialLabel.text += LanguageManager.Instance.GetTextValue(mTrapSeenMessage);
+		mTutorialLabel.maxChars = mTutorialLabel.text.Length;
 
 		slideInTutorial();
 		

@@ -30,9 +30,9 @@ public class RandomFlicker : MonoBehaviour {
 		mTransform.localScale = new Vector3(0.8f, 0.8f, 1f);
 		float to = Random.Range(mScaleRange.x, mScaleRange.y);
 		
-		// One yoyo loop goes out and back, then OnComplete rebuilds the tween with a new random
+		// Two yoyo loops go out and back, then OnComplete rebuilds the tween with a new random
 		// target.
-		mTweenParmsScale = new TweenParms().Loops(1, LoopType.Yoyo).Prop("localScale", new Vector3(to, to, 1f)).OnComplete(refreshTweener);
+		mTweenParmsScale = new TweenParms().Loops(2, LoopType.Yoyo).Prop("localScale", new Vector3(to, to, 1f)).OnComplete(refreshTweener);
 		mScaleTweener = HOTween.To(mTransform, mDuration, mTweenParmsScale);
 	}
 	

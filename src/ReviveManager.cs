@@ -291,7 +291,7 @@ public class ReviveManager : MonoBehaviour
 	
 	/// <summary>
 	/// Cancel restarts the full wait time, not the remainder. The store path re-enables the buttons
-	/// only after the store closes and sets no new timer.
+	/// and restarts the wait time only after the store closes.
 	/// </summary>
 	private void hidePopup( bool isCancel = false )
 	{
@@ -310,6 +310,7 @@ public class ReviveManager : MonoBehaviour
                 InGameStoreController.instance.OnMenuEnter(() =>
                     {
                         isEnable = true;
+                        setupTimerToGameOver();
                     });
 			});
 		}
