@@ -1045,14 +1045,16 @@ public class CharacterSelectionController : BaseController {
 		mCharacterInfoEnabled = true;
 
 		mInfoTimer = 0.0f;
-		StartCoroutine(switchToShowInfoSpriteAnim());
+		StartCoroutine("switchToShowInfoSpriteAnim");
 	}
 
 	void endSlideOutCharacterInfo()
 	{
-		// This stops every coroutine on the component, including the preview cycle and any pending
-		// price or login waits.
-		StopAllCoroutines();
+		// This stops only the preview cycle, whose coroutines are started by name for this; the
+		// price and login waits keep running.
+		StopCoroutine("switchToShowInfoSpriteAnim");
+		StopCoroutine("showInfoSpriteAnim");
+		StopCoroutine("switchToShowInfoSprite");
 		mInfoMessage.SetActive(false);
 		mIsEnabled = true;
 	}
@@ -1095,7 +1097,7 @@ public class CharacterSelectionController : BaseController {
 		// This is started by name so that endInfoSpriteAnimFadeOff can stop it with StopCoroutine
 		// by name.
 		StartCoroutine("showInfoSpriteAnim");
-		StartCoroutine(switchToShowInfoSprite());
+		StartCoroutine("switchToShowInfoSprite");
 	}
 
 	IEnumerator switchToShowInfoSprite()
@@ -1116,7 +1118,7 @@ public class CharacterSelectionController : BaseController {
 		mSpriteAnimator.gameObject.SetActive(false);
 		StopCoroutine("showInfoSpriteAnim");
 
-		StartCoroutine(switchToShowInfoSpriteAnim());
+		StartCoroutine("switchToShowInfoSpriteAnim");
 	}
 
 	IEnumerator showInfoSpriteAnim()

@@ -66,8 +66,9 @@ public class InGameStoreController : MonoBehaviour {
 	}
 	
 	void LateUpdate() {
-		// Debug key: pressing V zeroes both balances by subtracting each current value.
-		if(Input.GetKeyDown(KeyCode.V)) {
+		// Debug key: pressing V while the store is shown zeroes both balances by subtracting each
+		// current value.
+		if(mStoreMenu.activeSelf && Input.GetKeyDown(KeyCode.V)) {
 			Debug.Log("Force Reset Coins and gems to 0");
 			PlayerManager.instance.minusCoin(PlayerManager.instance.coin);
 			PlayerManager.instance.minusGem(PlayerManager.instance.gem);

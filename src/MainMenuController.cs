@@ -341,6 +341,9 @@ public class MainMenuController : BaseController {
 		// lists.
 		mDailyChallengeList = new List<ChallengeData>(social.dailyChallengeList);
 		mWeeklyChallengeList = new List<ChallengeData>(social.weeklyChallengeList);
+		// The ticker starts over on the new lists, so no slot keeps an index into the old ones.
+		mChallengeContentIndex = -1;
+		mWeeklyChallengeIndex = -1;
 		
 		for(int i = mDailyChallengeList.Count - 1; i >= 0; --i) {
 			if(mDailyChallengeList[i].isComplete()) {

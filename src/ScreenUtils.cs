@@ -62,11 +62,12 @@ public class ScreenUtils {
 	/// </param>
 	public static void setupBestHeightResolution(int targetHeight, int fps) {
 		//Now set the desired frame rate
-		Application.targetFrameRate = 60;
+		Application.targetFrameRate = fps;
 		
 		int safeheight = Screen.height;
 		sNativeHeight = safeheight;
-		sGameHeight = targetHeight;
+		// A screen at or below the target height renders at its own height.
+		sGameHeight = Mathf.Min(targetHeight, safeheight);
 		// Only lowers the resolution; a screen at or below the target height keeps its native
 		// size.
 		if(safeheight > targetHeight) {

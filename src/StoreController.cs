@@ -313,9 +313,13 @@ public class StoreController : BaseController {
 				amountString += c;
 		}
 		
-		// Parsing uses the current culture, so whether ',' is a decimal or group separator depends
-		// on the device locale.
-		amount = double.Parse(amountString);
+		// The price text follows the market's locale, not the device's: the last ',' or '.' is the
+		// decimal mark when one or two digits follow it ("1,99", "1.234,56"), otherwise every mark
+		// groups thousands ("15.000", "1,299").
+		int mark = amountString.LastIndexOfAny(new char[] {',', '.'});
+		string decimals = (mark >= 0 && amountString.Length - mark <= 3) ? "." + amountString.Substring(mark + 1) : string.Empty;
+		string whole = decimals.Length > 0 ? amountString.Substring(0, mark) : amountString;
+		amount = double.Parse(whole.Replace(",", string.Empty).Replace(".", string.Empty) + decimals, System.Globalization.CultureInfo.InvariantCulture);
 
 		ValuePotionManager.TrackPurchaseEvent(productId, amount, currencyCode, orderId, productId);
 		refreshCoinAndGem();

@@ -97,10 +97,11 @@ public class UpgradeController : BaseController
 
 		StoreEvents.OnCurrencyBalanceChanged -= onCurrencyBalanceChanged;
 
+		bool chinese = languageManager.language == "zh-CHS";
 		foreach( tk2dTextMesh textMesh in mInfoTextMeshList )
 		{
-			textMesh.font = mChineseFont.GetComponent<tk2dFont>().data;
-			textMesh.wordWrapWidth = mTextWordWrapWidthForChinese;
+			textMesh.font = (chinese ? mChineseFont : mArialFont).GetComponent<tk2dFont>().data;
+			textMesh.wordWrapWidth = chinese ? mTextWordWrapWidthForChinese : mTextWordWrapWidthForArial;
 		}
 	}
 

@@ -46,6 +46,7 @@ public class EconTests : GameTest
 	// The first visit shows the tutorial, then the first power-up's info; a level costs coins (too few:
 	// the button is off and a tap is refused); each level is saved, earns its achievement (sent to
 	// Facebook) and is toasted; level 5 is the last; the levels come back from Facebook after a restart.
+	// In English the info texts take the Arial font and its wrap width.
 	[Fact]
 	public void Upgrades_TooFewCoinsRefused_BoughtToLevelFive_AchievementsSyncedBack()
 	{
@@ -54,6 +55,8 @@ public class EconTests : GameTest
 		Assert.Contains("[upgrade tutorial]", MenuHost.Screen());
 		MenuHost.Tap("UpgradeController", "onFirstTimeTargetButtonClicked", settle: 3f);
 		Assert.Contains("\"Blocks hits while it lasts. Upgrade it to last longer and block more.\"", MenuHost.Screen());
+		var upgrades = MenuHost.Find<UpgradeController>();
+		Assert.All(upgrades.mInfoTextMeshList, t => Assert.Equal((upgrades.mTextWordWrapWidthForArial, upgrades.mArialFont.GetComponent<tk2dFont>().data), (t.wordWrapWidth, t.font)));
 		MenuHost.Tap("UpgradeController", "onInfoMessageBack", settle: 2f);
 
 		var shield = MenuHost.Find<UpgradeController>().GetComponentsInChildren<UpgradeItem>().First();
@@ -137,7 +140,8 @@ public class EconTests : GameTest
 
 	// Job 12's in-game gem store: with too few gems for the revive, the popup opens the store over the
 	// run (the revive needs a Facebook login); it lists only the gem packs with their market prices; a purchase blocks it until the billing
-	// stand-in answers unpaid; back closes it and the revive offer takes taps again.
+	// stand-in answers unpaid; back closes it and the revive offer takes taps again. The store's debug key V
+	// leaves the gems alone while the store is hidden.
 	[Fact]
 	public void InGameStore_FromTheRevivePopup_GemPacksOnly_UnpaidPurchaseUnblocks()
 	{
@@ -150,6 +154,9 @@ public class EconTests : GameTest
 		EngineLoop.Step(1f / 30);
 		Assert.True(GameScene.Run(SocialManager.Instance, SocialManager.Instance.Login(new Social.FBWrapper.FBRequestResult())));
 		Assert.True(Play(() => GameManager.instance.GameStarted, 3));
+		Input.PressKey(KeyCode.V);
+		EngineLoop.Step(1f / 30);
+		Assert.Equal(5, PlayerManager.instance.gem);
 		PlayerManager.instance.minusGem(5);
 		var gm = GameManager.instance;
 		gm.mGangLeader.transform.position = gm.mHero.transform.position - new Vector3(0.6f, 0, 0);

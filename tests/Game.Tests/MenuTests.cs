@@ -111,6 +111,9 @@ public class MenuTests : GameTest
 			MenuHost.Tap("ChangeNameDialog", "hideChangeNameDialog", settle: 0f);
 			MenuHost.Until(() => Current is MainMenuController);
 			Assert.False(ChangeNameDialog.Instance.gameObject.activeSelf);
+			ChangeNameDialog.Instance.showChangeNameDialog();
+			MenuHost.Run(2f);
+			Assert.Contains("\"Change name\"", MenuHost.Screen());
 			var registered = new SELDELOR.QueryResult();
 			Assert.True(GameScene.Run(Current, SELDELOR.LeaderboardQuery.Instance.isRegistered(id, registered)));
 			Assert.Equal("Siti", ((System.Collections.Hashtable)registered.jsonResponse)["first_name"]);
@@ -150,6 +153,22 @@ public class MenuTests : GameTest
 		MenuHost.Tap("CharacterSelectionController", "onCharSelectButtonClicked", settle: 4f);
 		Assert.IsType<LevelSelectionController>(Current);
 		Assert.Equal("Aman", GlobalSettings.instance.mCharacterSelected);
+	}
+
+	// Without a server the settings come late: a hero's info opened and closed before then leaves the
+	// screen still waiting for its unlock prices.
+	[Fact]
+	public void CharacterSelection_PriceFromLateSettings_AfterTheInfoWasClosed()
+	{
+		MenuHost.Fresh("http://127.0.0.1:1/");
+		MenuHost.Load("main_menu", 2f);
+		MenuHost.Tap("HomeMenuController", "StartGameOffline", settle: 5f);
+		MenuHost.Tap("MainMenuController", "StartButtonClicked", settle: 4f);
+		MenuHost.Tap("CharacterButton", "onCharacterInfoButtonClicked", "0", settle: 3f);
+		MenuHost.Tap("CharacterSelectionController", "onCharacterInfoBack", settle: 2f);
+		GlobalSettings.instance.setGlobalSettingsFromQuery(new System.Collections.Hashtable { { "CharAmanUnlockPrice", 6000.0 } });
+		MenuHost.Run(0.5f);
+		Assert.Equal(6000, MenuHost.Find<CharacterSelectionController>().mCharacterDetailsList[2].mUnlockPrice);
 	}
 
 	[Fact]

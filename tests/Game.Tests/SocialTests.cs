@@ -121,7 +121,8 @@ public class SocialTests : GameTest
 	// Today's challenge (any of the server's set) met during a run is paid and toasted at once, and only
 	// once; weekly progress is kept only at the end of the run. The next challenge day (server time)
 	// continues the streak: day 2 pays 500; a day missed starts it over. The challenge screen shows the
-	// daily track and the weekly grid; the main menu's ticker shows today's challenge.
+	// daily track and the weekly grid; the main menu's ticker shows today's challenge, and starts over
+	// on the open ones when the menu is entered again after a weekly challenge is done.
 	[Fact]
 	public void Challenges_DailyPaidOnce_WeeklyKeptAtTheEnd_StreakDayAndScreen()
 	{
@@ -162,6 +163,14 @@ public class SocialTests : GameTest
 
 		Social.forceNextDay();
 		MenuHost.Until(() => Social.challengeDay == 0);
+
+		MenuHost.Tap("CoreController", "BackButtonClicked", settle: 4f);
+		var menu = MenuHost.Find<MainMenuController>();
+		Assert.True(TestEnv.RunUntil(() => menu.mChallengeButtonMessageLabel2.text.StartsWith("Weekly #3:"), 600));
+		Social.weeklyChallengeList[0].mCurrentValue = Social.weeklyChallengeList[0].mTargetValue;
+		MenuHost.Tap("MainMenuController", "OptionButtonClicked", settle: 5f);
+		MenuHost.Tap("CoreController", "BackButtonClicked", settle: 5f);
+		Assert.StartsWith("Today: ", menu.mChallengeButtonMessageLabel1.text);
 	}
 
 	// A lifetime stat reaching its target earns the achievement at the run's end check: toasted, sent

@@ -32,7 +32,8 @@ public class StoreTests : GameTest
 	}
 
 	// The store lists the catalogue's packs with market prices, every row in reach; a purchase blocks the screen
-	// until the market answers: unpaid, it is cancelled and nothing is given; paid, the pack's coins arrive.
+	// until the market answers: unpaid, it is cancelled and nothing is given; paid, the pack's coins arrive
+	// and its price is tracked.
 	[Fact]
 	public void MarketPurchase_UnpaidIsCancelledPaidGivesThePack()
 	{
@@ -52,8 +53,16 @@ public class StoreTests : GameTest
 		Assert.False(screen.mInputBlockGO.activeSelf);
 		Assert.Equal(5, PlayerManager.instance.gem);
 
+		// A market in a comma-decimal locale: the tracked amount is still 0.99.
+		var pack = (Soomla.Store.PurchasableVirtualItem)Soomla.Store.StoreInfo.GetItemByItemId(SELDELOR.Store.StoreManager.instance.mStoreItemDataList[0].mItemId);
+		((Soomla.Store.PurchaseWithMarket)pack.PurchaseType).MarketItem.MarketPriceAndCurrency = "0,99 €";
+		var log = new System.IO.StringWriter();
+		var stderr = Console.Error;
+		Console.SetError(log);
 		Soomla.Store.SoomlaStore.BillingStandIn.PayNextPurchase = true;
-		MenuHost.Tap("StoreItem", "onPurchaseClicked", "0", settle: 1f);
+		try { MenuHost.Tap("StoreItem", "onPurchaseClicked", "0", settle: 1f); }
+		finally { Console.SetError(stderr); }
+		Assert.Matches(@"ValuePotion purchase: \S+ 0[.,]99 USD", log.ToString());
 		Assert.False(screen.mInputBlockGO.activeSelf);
 		Assert.Equal(5000, PlayerManager.instance.coin);
 		Assert.Contains("\"5,000 " + Convert.ToChar(164) + "\"", MenuHost.Screen());
