@@ -565,7 +565,7 @@ public class AchievementController : BaseController
 	{
 		base.OnMenuExit ();
 		SlideRelativeTo(mTitle.transform, new Vector2(0.0f, 600.0f), mCore.mSlideOutDuration, 0.0f, mCore.mEaseType);
-		SlideRelativeTo(mBackground.transform, new Vector2(0.0f, 600.0f), mCore.mSlideInDuration, 0.0f, mCore.mEaseType, true);
+		SlideRelativeTo(mBackground.transform, new Vector2(0.0f, 600.0f), mCore.mSlideOutDuration, 0.0f, mCore.mEaseType, true);
 
 		backButtonSlideOut();
 		talvirioButtonSlideOut();

@@ -183,6 +183,14 @@ public class CoreController : MonoBehaviour {
 		refreshCoinIndicator();
 	}
 	
+	private void OnDestroy()
+	{
+		// The ads data outlives the menu scene; the next menu's controller adds its own handlers.
+		AdsManager.AdsData startGameAds = AdsManager.instance.mAdsDataDictionary[AdsManager.instance.mStartGamePlacement];
+		startGameAds.EvtOnShowAds -= onShowAds;
+		startGameAds.EvtOnCloseAds -= onCloseAds;
+	}
+	
 	public IEnumerator  handleLoginAndGotoMainMenu()
 	{
 			// Coming back from any scene other than the splash, or with a live session, skips the
@@ -554,7 +562,8 @@ public class CoreController : MonoBehaviour {
 	
 	public bool isCurrentControlEnable()
 	{
-		return mCurrentController.isEnabled;
+		// No screen takes input before handleLoginAndGotoMainMenu sets the first one.
+		return mCurrentController != null && mCurrentController.isEnabled;
 	}
 	
 	

@@ -63,6 +63,7 @@ public class InGameStoreController : MonoBehaviour {
 		// Also unsubscribes here in case the object is destroyed while the menu is still open.
 		Soomla.Store.StoreEvents.OnCurrencyBalanceChanged -= onCurrencyBalanceChanged;
 		Soomla.Store.StoreEvents.OnMarketPurchase -= onMarketPurchase;
+		Soomla.Store.StoreEvents.OnMarketPurchaseCancelled -= onMarketPurchaseCancel;
 	}
 	
 	void LateUpdate() {

@@ -164,7 +164,9 @@ public class LevelSelectionController : BaseController
 			{
 				if(mLevelDetailsList[a].mLevelName == GlobalSettings.instance.mLevelSelected)
 				{
-					setSelectedLevelAccordingIndex(a, true);
+					// A saved level that is locked now (unlocks are reset until the sync) gives way
+					// to the first.
+					setSelectedLevelAccordingIndex(mLevelDetailsList[a].mIsLevelLocked ? 0 : a, true);
 					break;
 				}
 			}
@@ -234,9 +236,9 @@ public class LevelSelectionController : BaseController
 	
 	private void fillInLevelDetails()
 	{
-		mLevelDetailsList.Add(new LevelDetails("DestroyedTown", "LevelDestroyedTown", "destroyed town", "destroyed town", 25000));
-		mLevelDetailsList.Add(new LevelDetails("AbandonedSchool", "LevelAbandonedSchool", "abandoned school", "abandoned school", 25000));
-		mLevelDetailsList.Add(new LevelDetails("DestroyedCity", "LevelDestroyedCity", "destroyed city", "destroyed city", 25000));
+		mLevelDetailsList.Add(new LevelDetails("DestroyedTown", "LevelDestroyedTown", "destroyed town", "destroyed town_L", 25000));
+		mLevelDetailsList.Add(new LevelDetails("AbandonedSchool", "LevelAbandonedSchool", "abandoned school", "abandoned school_L", 25000));
+		mLevelDetailsList.Add(new LevelDetails("DestroyedCity", "LevelDestroyedCity", "destroyed city", "destroyed city_L", 25000));
 	}
 	
 	private void onChangeLanguage(LanguageManager languageManager)

@@ -237,7 +237,7 @@ public class ScoreController : BaseController
 		base.OnMenuExit();
 		
 		SlideRelativeTo(mTitle.transform, new Vector2(0, 600), mCore.mSlideOutDuration, 0, mCore.mEaseType);
-		SlideRelativeTo(mContent.transform, new Vector2(0, 600), mCore.mSlideInDuration, 0, mCore.mEaseType, true);
+		SlideRelativeTo(mContent.transform, new Vector2(0, 600), mCore.mSlideOutDuration, 0, mCore.mEaseType, true);
 		backButtonSlideOut(false);
 		talvirioButtonSlideOut(false);
 	}

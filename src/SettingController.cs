@@ -81,7 +81,7 @@ public class SettingController : BaseController
 		base.OnMenuExit ();
 		
 		SlideOutButtons();
-		SlideRelativeTo(mVersion.transform, new Vector2(0, -200), mCore.mSlideInDuration, 0, mCore.mEaseType);
+		SlideRelativeTo(mVersion.transform, new Vector2(0, -200), mCore.mSlideOutDuration, 0, mCore.mEaseType);
 		SlideRelativeTo(mTitle.transform, new Vector2(0, 600), mCore.mSlideOutDuration, 0, mCore.mEaseType);
 		backButtonSlideOut(false);
 		talvirioButtonSlideOut(false);
