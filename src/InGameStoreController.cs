@@ -63,11 +63,13 @@ public class InGameStoreController : MonoBehaviour {
 		// Also unsubscribes here in case the object is destroyed while the menu is still open.
 		Soomla.Store.StoreEvents.OnCurrencyBalanceChanged -= onCurrencyBalanceChanged;
 		Soomla.Store.StoreEvents.OnMarketPurchase -= onMarketPurchase;
+		Soomla.Store.StoreEvents.OnMarketPurchaseCancelled -= onMarketPurchaseCancel;
 	}
 	
 	void LateUpdate() {
-		// Debug key: pressing V zeroes both balances by subtracting each current value.
-		if(Input.GetKeyDown(KeyCode.V)) {
+		// Debug key: pressing V while the store is shown zeroes both balances by subtracting each
+		// current value.
+		if(mStoreMenu.activeSelf && Input.GetKeyDown(KeyCode.V)) {
 			Debug.Log("Force Reset Coins and gems to 0");
 			PlayerManager.instance.minusCoin(PlayerManager.instance.coin);
 			PlayerManager.instance.minusGem(PlayerManager.instance.gem);
