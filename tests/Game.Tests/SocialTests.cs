@@ -84,7 +84,7 @@ public class SocialTests : GameTest
 			Assert.Equal(new[] { "Rival 11", "Rival 10", "Rival 9" }, rows.Take(3).Select(r => r.mName.text));
 			Assert.Equal("1,011", rows[0].mScore.text);
 			Assert.Equal(("12", "Local Player", "950"), (rows[11].mRank.text, rows[11].mName.text, rows[11].mScore.text));
-			Assert.True(rows[0].mSprite.gameObject.activeSelf);
+			MenuHost.Until(() => rows[0].mSprite.gameObject.activeSelf);
 			Assert.True(Pinned(screen).gameObject.activeSelf);
 			Assert.Equal(("12", "Local Player"), (Pinned(screen).mRank.text, Pinned(screen).mName.text));
 			Assert.Equal(screen.mLowerAnchor, Pinned(screen).transform.localPosition.y);
@@ -95,7 +95,7 @@ public class SocialTests : GameTest
 		var board = Board(screen, "LeaderboardChanged", "2");
 		Assert.Equal(new[] { "Rival 2", "Rival 1", "Local Player", "" }, board.Take(4).Select(r => r.mName.text));
 		Assert.Equal(new[] { "my", "my", "us" }, board.Take(3).Select(r => r.mCountryCode));
-		Assert.True(board[1].mSprite.gameObject.activeSelf);
+		MenuHost.Until(() => board[1].mSprite.gameObject.activeSelf);
 		Assert.False(Pinned(screen).gameObject.activeSelf);
 		Board(screen, "LeaderboardChanged", "3");
 		board = Board(screen, "onNextButtonPressed");
