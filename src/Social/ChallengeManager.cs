@@ -166,7 +166,7 @@ namespace Social
 
                 Hashtable hashtable = SecuredPlayerPrefs.getHashtable( SAVE_KEY, null );
             
-                ArrayList arrayList = null;
+                ArrayList dailyArrayList = null;
                 ArrayList weeklyArrayList = null;
                 mLastUpdateTime = DateTime.Now.AddYears(-10);
 
@@ -179,7 +179,7 @@ namespace Social
                         switch( key )
                         {
                         case "daily":
-                            arrayList = hashtable[ "daily" ] as ArrayList;
+                            dailyArrayList = hashtable[ "daily" ] as ArrayList;
                             break;
                         case "weekly":
                             weeklyArrayList = hashtable[ "weekly" ] as ArrayList;
@@ -206,9 +206,9 @@ namespace Social
                     return;
                 }
 
-                if( arrayList != null )
+                if( dailyArrayList != null )
                 {
-                    mDailyList = convertArrayListToChallengeDataList( arrayList );
+                    mDailyList = convertArrayListToChallengeDataList( dailyArrayList );
                 }
 
                 if( weeklyArrayList != null )
@@ -383,13 +383,13 @@ namespace Social
                     mLastUpdateTime = now;
 
                     System.Globalization.CalendarWeekRule calendarWeekRule = System.Globalization.CalendarWeekRule.FirstFullWeek;
-                    DayOfWeek deOfWeek = DayOfWeek.Sunday;
+                    DayOfWeek firstDayOfWeek = DayOfWeek.Sunday;
                     System.Globalization.Calendar calendar = new System.Globalization.GregorianCalendar();
 
                     // Weeks start on Sunday under FirstFullWeek, so the weekly set changes on the
                     // first daily refresh after Sunday 06:00. Days before the year's first Sunday
                     // belong to the previous year's last week.
-                    int weekOfYear = calendar.GetWeekOfYear( now, calendarWeekRule, deOfWeek );
+                    int weekOfYear = calendar.GetWeekOfYear( now, calendarWeekRule, firstDayOfWeek );
 
                     bool refreshWeekly = mWeeklyData.mLastRefreshWeek != weekOfYear;
 
@@ -540,7 +540,7 @@ namespace Social
                     // Progress is kept only at the end of a game; a mid-run check that doesn't
                     // complete rolls back, so the final validation doesn't count the same run
                     // twice.
-                    int temp = mActiveList[ i ].mCurrentValue;
+                    int previousValue = mActiveList[ i ].mCurrentValue;
                     mActiveList[i].addValue( coinCollected, distanceTravelled, enemiesKilled, destructibleDestroyed );
 
                     if( mActiveList[i].isComplete() )
@@ -563,7 +563,7 @@ namespace Social
                     }
                     else if ( !isEndGame )
                     {
-                        mActiveList[ i ].mCurrentValue = temp;
+                        mActiveList[ i ].mCurrentValue = previousValue;
                     }
                 }
 
