@@ -89,8 +89,7 @@ public class HTTPDownload : MonoBehaviour
             // callbacks.
             if (!mLoadingList.ContainsKey(filename))
             {
-                SetSpriteEvent model = null;
-                mLoadingList.Add(filename, model);
+                mLoadingList.Add(filename, null);
                 StartCoroutine(downloadTk2dSprite(filename, httpPath));
             }
             // Adding to the null placeholder works because combining with a null delegate yields

@@ -45,9 +45,7 @@ namespace SELDELOR.Store {
 			get {
 				string textKey = mDescriptions[mCurrency];
 				// The translated text needs a {0} slot for the formatted amount.
-				string text = string.Format(LanguageManager.Instance.GetTextValue(textKey), mAmount.ToString("#,0"));
-				
-				return text;
+				return string.Format(LanguageManager.Instance.GetTextValue(textKey), mAmount.ToString("#,0"));
 			}
 		}
 	}

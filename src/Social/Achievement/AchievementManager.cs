@@ -95,8 +95,7 @@ namespace Social.Achievement
 			// persisted, and the key is deleted once the queue is empty.
 			if(count > 0)
 			{
-				var arraylist = new ArrayList(mPendingAchievementID);
-				SecuredPlayerPrefs.setArrayList(PENDING_SAVE_KEY, arraylist);
+				SecuredPlayerPrefs.setArrayList(PENDING_SAVE_KEY, new ArrayList(mPendingAchievementID));
 				SecuredPlayerPrefs.save();
 			}
 			else
@@ -134,8 +133,7 @@ namespace Social.Achievement
 		
 		public void loadAchievements()
 		{
-			var filePath = ACHIEVEMENT_FILE_NAME;
-			var loadedAchievementList = AchievementUtils.LoadAchievementCollection(filePath);
+			var loadedAchievementList = AchievementUtils.LoadAchievementCollection(ACHIEVEMENT_FILE_NAME);
 			// On a reload, earned flags are copied by index. This relies on the file keeping the
 			// same order and count as the previous list.
 			if(mAchievementList != null)

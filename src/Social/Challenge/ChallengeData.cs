@@ -125,8 +125,7 @@ namespace Social.Challenge
 				// A bool converts to 0 or 1, which selects the "_ONERUN" suffix for single-run
 				// challenges.
 				string info = mDescriptions[(int)mRuleType] + mOneRunString[System.Convert.ToInt32(mInOneRun)];				
-				string returnedInfo = string.Format(LanguageManager.Instance.GetTextValue(info), mTargetValue);
-				return returnedInfo;
+				return string.Format(LanguageManager.Instance.GetTextValue(info), mTargetValue);
 			}
 		}
 		
