@@ -110,12 +110,12 @@ public class Ads : MonoBehaviour
 		tk2dSpriteCollectionSize sizeDef = tk2dSpriteCollectionSize.ForTk2dCamera();
 		sizeDef = tk2dSpriteCollectionSize.ForTk2dCamera(mCamera);
 		// Turns pixels into world units, for example 1/100 at 100 pixels per meter.
-		float spriteSize = 1.0f / sizeDef.pixelsPerMeter;
+		float unitsPerPixel = 1.0f / sizeDef.pixelsPerMeter;
 
 		// The exit button sits on the sprite's top-right corner, shifted by an offset measured in
 		// pixels.
-		mExitButton.transform.localPosition = new Vector3(width * 0.5f * spriteSize, height * 0.5f * spriteSize, 0) + (mExitButtonOffset * spriteSize);
+		mExitButton.transform.localPosition = new Vector3(width * 0.5f * unitsPerPixel, height * 0.5f * unitsPerPixel, 0) + (mExitButtonOffset * unitsPerPixel);
 
-		((BoxCollider2D)mAdsButton.collider2D).size = new Vector2(width * spriteSize, height * spriteSize);
+		((BoxCollider2D)mAdsButton.collider2D).size = new Vector2(width * unitsPerPixel, height * unitsPerPixel);
 	}
 }

@@ -100,15 +100,15 @@ public class HTTPDownload : MonoBehaviour
 
     public tk2dSprite getSprite(string filename)
     {
-        tk2dSprite tk2dSprite = null;
+        tk2dSprite sprite = null;
         // Each successful get must be paired with one unloadTk2dSprite; an unloaded file returns
         // null without counting.
         if ( mTk2dSpriteDictionary.ContainsKey(filename) )
         {
             mTk2dSpriteDictionary[filename].mRefCount++;
-            tk2dSprite = (tk2dSprite)mTk2dSpriteDictionary[filename].mObject;
+            sprite = (tk2dSprite)mTk2dSpriteDictionary[filename].mObject;
         }
-        return tk2dSprite;
+        return sprite;
     }
 
     public void getSpriteSize(string filename, out int width, out int height)
