@@ -13,10 +13,10 @@ public static class AchievementUtils
 	{
 		XmlSerializer serializer = new XmlSerializer(typeof(AchievementDataContainer));
 		TextAsset asset = Resources.Load(path, typeof(TextAsset)) as TextAsset;
-		MemoryStream uxmlDataStream = new MemoryStream(asset.bytes);
-		AchievementDataContainer collection = serializer.Deserialize(uxmlDataStream) as AchievementDataContainer;
+		MemoryStream xmlDataStream = new MemoryStream(asset.bytes);
+		AchievementDataContainer collection = serializer.Deserialize(xmlDataStream) as AchievementDataContainer;
 		// Only the data list is returned. The container's icon prefix settings are dropped here.
-		uxmlDataStream.Close();
+		xmlDataStream.Close();
 		
 		Debug.Log("FileUtils: Loaded " + path);
 		return collection.dataList;

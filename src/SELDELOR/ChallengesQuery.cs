@@ -56,14 +56,14 @@ namespace SELDELOR
 
         public DailyChallenges( Hashtable info, bool shuffle = true )
         {
-            ArrayList dailyrewards = (ArrayList)info[ "daily_rewards" ];
+            ArrayList dailyRewardList = (ArrayList)info[ "daily_rewards" ];
 
-            foreach( ArrayList entry in dailyrewards )
+            foreach( ArrayList entry in dailyRewardList )
             {
                 dailyRewards.Add( new RandomRewardSets( entry ) );
             }
 
-            ArrayList cs = (ArrayList)info[ "challenges" ];
+            ArrayList challengeList = (ArrayList)info[ "challenges" ];
 
             // Shuffling only fresh server data gives each install its own rotation order. The
             // cached copy is loaded unshuffled and keeps the order in which it was stored.
@@ -71,10 +71,10 @@ namespace SELDELOR
             {
                 // Shuffles the response's list in place, before it is cached below, so the cache
                 // keeps this shuffled order.
-                CollectionHelper.Shuffle( cs );
+                CollectionHelper.Shuffle( challengeList );
             }
 
-            foreach( Hashtable entry in cs )
+            foreach( Hashtable entry in challengeList )
             {
                 challenges.Add( new Challenge( entry ) );
             }
