@@ -46,10 +46,7 @@ public class CoinMeter : MonoBehaviour
 	private List<CoinVisual> mMagnetCoins = new List<CoinVisual>();
 	
 	public float mCoinMagnetFlowDuration = 0.25f;
-	/// <summary>
-	/// Despite the name this is compared against a plain distance, not a squared one.
-	/// </summary>
-	private float mCoinMagnetDistanceThresholdSqr = 0.5f;
+	private float mCoinMagnetDistanceThreshold = 0.5f;
 	private Vector3 mCoinMagnetTargetOffset = new Vector3(0, 0.7f, 0f);
 	
 	private void Start ()
@@ -83,7 +80,7 @@ public class CoinMeter : MonoBehaviour
 			Vector2 targetpos = convertPositionToThisObjectSpace(c.mTargetTransform.position + mCoinMagnetTargetOffset);
 			c.mTransform.localPosition = Vector2.Lerp(c.mStartPos, targetpos, c.mLerpValue);
 			
-			if(Vector2.Distance(c.mTransform.localPosition, targetpos) < mCoinMagnetDistanceThresholdSqr)
+			if(Vector2.Distance(c.mTransform.localPosition, targetpos) < mCoinMagnetDistanceThreshold)
 			{
 				mMagnetCoins.Remove(c);
 				// The coin returns to the pool and stays visible; the next flight pops it again
