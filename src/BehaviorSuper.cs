@@ -34,15 +34,15 @@ public class BehaviorSuper : MonoBehaviour {
         mScreenRightMost = Camera.main.ViewportToWorldPoint(Vector2.one);
         mScreenLeftMost = mCameraTransform.InverseTransformPoint(mScreenLeftMost);
         mScreenRightMost = mCameraTransform.InverseTransformPoint(mScreenRightMost);
-        // This holds the screen width and height in camera space, not a center point.
-        Vector3 center = mScreenRightMost - mScreenLeftMost;
+        // The screen width and height in camera space.
+        Vector3 screenSize = mScreenRightMost - mScreenLeftMost;
         mScreenMiddle.z = mScreenLeftMost.z = mScreenRightMost.z = 0;
         mScreenMiddle.y = mScreenLeftMost.y = mScreenRightMost.y = 3f;
 
         // The banner starts and ends 0.7 screen widths beyond each edge, so it enters and leaves
         // fully offscreen. mScreenMiddle is the midpoint of those two x values.
-        mScreenRightMost.x += center.x * 0.7f;
-        mScreenLeftMost.x -= center.x * 0.7f;
+        mScreenRightMost.x += screenSize.x * 0.7f;
+        mScreenLeftMost.x -= screenSize.x * 0.7f;
         mScreenMiddle.x = (mScreenLeftMost.x + mScreenRightMost.x) * 0.5f;
         mMovable = GetComponent<Movable>();
 		mMortalBehavior = GetComponent<BehaviorMortal>();
