@@ -97,7 +97,7 @@ public class BehaviorSuperAman : BehaviorSuper {
         }
 		mCheckedObjects.Clear();
         GameObject closestObject = null;
-        float closestDistance = float.PositiveInfinity;
+        float closestX = float.PositiveInfinity;
 		Vector2 pos = mTransform.position;
 		Vector2 start = new Vector2(-1, -3);
 		Vector2 end = new Vector2(mScanDistance, 5);
@@ -118,10 +118,10 @@ public class BehaviorSuperAman : BehaviorSuper {
                     continue;
                 // "Closest" compares world x only, so the leftmost candidate wins, not the nearest
                 // by distance.
-                float dist = c.transform.position.x;
-                if (dist < closestDistance)
+                float x = c.transform.position.x;
+                if (x < closestX)
                 {
-                    closestDistance = dist;
+                    closestX = x;
                     closestObject = obj;
                 }						
             }			
