@@ -43,7 +43,7 @@ public class GameManager : MonoBehaviour
     float   mEndGameTime                             = float.PositiveInfinity;
     float[] mDifficultyIncrementThreshold            = new float[] { };
 
-    public float TimeSinceGameStarted { get; private set; }
+    public float GameStartTime { get; private set; }
     public float TimeElapsedSinceGameStarted
     {
         get
@@ -51,8 +51,8 @@ public class GameManager : MonoBehaviour
             // Once the hero has died, elapsed time is frozen at the moment of death instead of
             // continuing to grow with Time.time.
             if (mEndGameTime != float.PositiveInfinity)
-                return mEndGameTime - TimeSinceGameStarted;
-            return Time.time - TimeSinceGameStarted;
+                return mEndGameTime - GameStartTime;
+            return Time.time - GameStartTime;
         }
     }
     public float DistanceTraveled { get; private set; }
@@ -100,7 +100,7 @@ public class GameManager : MonoBehaviour
 
     void resetStats()
     {
-        TimeSinceGameStarted  = Time.time;
+        GameStartTime  = Time.time;
 
         DistanceTraveled        = 0.0f;
         CoinsCollected          = 0;
@@ -401,7 +401,7 @@ public class GameManager : MonoBehaviour
     public void onHeroRevive()
     {
         onRevive();
-        TimeSinceGameStarted += Time.time - mEndGameTime;
+        GameStartTime += Time.time - mEndGameTime;
         mEndGameTime = float.PositiveInfinity;
         StartCoroutine(achievementChecker());
         
@@ -593,7 +593,7 @@ public class GameManager : MonoBehaviour
         string spriteName    = "Persistant Jogger";
         string desc     = string.Empty;
         
-        toast.mToastLayout = (int)Toaster.ToastLayout.ONLYTEXT;
+        toast.mToastLayout = Toaster.ToastLayout.ONLYTEXT;
         toast.mTitle       = title;
         toast.mSpriteName  = spriteName;
         toast.mDesc        = desc;
