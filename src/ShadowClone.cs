@@ -93,7 +93,7 @@ public class ShadowClone : MonoBehaviour
 			if(collider.gameObject.layer == PlatformManager.DestructibleLayer)
 			{
 				Destructible destructible = collider.GetComponent<Destructible>();
-				if((bool)destructible)
+				if(destructible)
 				{
 					destructible.handleDestructibleByAttack(mMovable);
 				}
@@ -102,7 +102,7 @@ public class ShadowClone : MonoBehaviour
 			        || collider.gameObject.layer == PlatformManager.PlayerLayer)
 			{
 				BehaviorMortal behaviorMortal = collider.GetComponent<BehaviorMortal>();
-				if((bool)behaviorMortal)
+				if(behaviorMortal)
 				{
 					behaviorMortal.handleAttackedByMelee(mMovable);
 				}
