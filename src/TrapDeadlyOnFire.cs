@@ -60,7 +60,7 @@ public class TrapDeadlyOnFire : BaseTrap
 				Transform explosionTransform = explosionObject.transform;
 				explosionTransform.localPosition = thisTransform.localPosition;
 				// Copy the transform values.
-				PrefabHelper.CopyState(explosionTransform, mExplosionPrefab.transform, 1u);
+				PrefabHelper.CopyState(explosionTransform, mExplosionPrefab.transform, (uint)CopyFlag.TRANSFORM);
 			}
 
 			// Only the hero's lava death is reported to GameManager; others only burn.
@@ -87,7 +87,7 @@ public class TrapDeadlyOnFire : BaseTrap
 				Transform burntPropsTransform = burntPropsObject.transform;
 				burntPropsTransform.localPosition = thisTransform.localPosition;
 				// Copy the transform values.
-				PrefabHelper.CopyState(burntPropsTransform, mActivatePrefab.transform, 1u);
+				PrefabHelper.CopyState(burntPropsTransform, mActivatePrefab.transform, (uint)CopyFlag.TRANSFORM);
 
 				// Burnt props fly off with the runner's velocity scaled by 1x to 2x, so they
 				// scatter forward.
