@@ -399,7 +399,7 @@ public class AchievementController : BaseController
 	public void NextTabButton()
 	{
 		// Increment the enum and wrap from TOTAL back to the first tab.
-		mCurrentTab = (ACHIEVEMENT_TAB)(++mCurrentTab);
+		++mCurrentTab;
 		if(mCurrentTab == ACHIEVEMENT_TAB.TOTAL)
 		{
 			mCurrentTab = ACHIEVEMENT_TAB.ACHIEVEMENT;
@@ -410,7 +410,7 @@ public class AchievementController : BaseController
 	
 	public void PrevTabButton()
 	{
-		mCurrentTab = (ACHIEVEMENT_TAB)(--mCurrentTab);
+		--mCurrentTab;
 		// Going below the first tab wraps to STATISTICS.
 		if(mCurrentTab < 0)
 		{

@@ -41,8 +41,8 @@ public class InGameStoreController : MonoBehaviour {
 		mInputBlockGO.SetActive(false);
 		// Sorting orders are raised by 100 so the store draws above the rest of the HUD; this runs
 		// once in Awake, so calling it again would add another 100.
-		mAllSprite = (tk2dBaseSprite[])GetComponentsInChildren<tk2dBaseSprite>(true);
-		mAllTextMesh = (tk2dTextMesh[])GetComponentsInChildren<tk2dTextMesh>(true);
+		mAllSprite = GetComponentsInChildren<tk2dBaseSprite>(true);
+		mAllTextMesh = GetComponentsInChildren<tk2dTextMesh>(true);
 		
 		foreach(tk2dBaseSprite curSprite in mAllSprite) {
 			curSprite.SortingOrder += 100;
@@ -225,8 +225,8 @@ public class InGameStoreController : MonoBehaviour {
 		
 		// These fields are overwritten here with the new item's components, replacing the arrays
 		// filled in Awake.
-		mAllSprite = (tk2dBaseSprite[])storeItemGO.GetComponentsInChildren<tk2dBaseSprite>(true);
-		mAllTextMesh = (tk2dTextMesh[])storeItemGO.GetComponentsInChildren<tk2dTextMesh>(true);
+		mAllSprite = storeItemGO.GetComponentsInChildren<tk2dBaseSprite>(true);
+		mAllTextMesh = storeItemGO.GetComponentsInChildren<tk2dTextMesh>(true);
 		
 		foreach(tk2dBaseSprite curSprite in mAllSprite) {
 			curSprite.SortingOrder += 100;
