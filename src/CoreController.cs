@@ -628,13 +628,13 @@ public class CoreController : MonoBehaviour {
 			// another one ends offset from the first slide's endpoint.
 			targetPosition += (Vector3)toOffset;
 			
-			Holoville.HOTween.TweenParms g_aTweenParms = new Holoville.HOTween.TweenParms();
+			Holoville.HOTween.TweenParms parms = new Holoville.HOTween.TweenParms();
 	
-			g_aTweenParms.Delay(delay);
-			g_aTweenParms.Ease(easeType);
-			g_aTweenParms.Prop("localPosition", targetPosition);
+			parms.Delay(delay);
+			parms.Ease(easeType);
+			parms.Prop("localPosition", targetPosition);
 
-			Holoville.HOTween.HOTween.To(item, duration, g_aTweenParms);
+			Holoville.HOTween.HOTween.To(item, duration, parms);
 	}
 	#endregion
 	
