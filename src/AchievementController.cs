@@ -138,8 +138,7 @@ public class AchievementController : BaseController
 	
 	private void GenerateAchievementList()
 	{
-		string filename = mAchievementFileName;
-		List<AchievementData> achievementDataList = AchievementUtils.LoadAchievementCollection(filename);
+		List<AchievementData> achievementDataList = AchievementUtils.LoadAchievementCollection(mAchievementFileName);
 		
 		// Remove Hidden Achievemnts
 		for(int i=achievementDataList.Count-1; i>=0; i--)
@@ -163,9 +162,9 @@ public class AchievementController : BaseController
 			content.setProgress( AchievementRuleHandler.instance.getAchievementProgress( achievementID ) );
 			// Values are truncated to int. "#,0" adds group separators, e.g. 1500 and 10000 give
 			// "1,500 / 10,000".
-			int value1 = (int) AchievementRuleHandler.instance.getCurrentValue( achievementID );
-			int value2 = (int) AchievementRuleHandler.instance.getTargetValue( achievementID );
-			content.setProgressBarText( value1.ToString("#,0")  + " / " + value2.ToString("#,0")  );
+			int currentValue = (int) AchievementRuleHandler.instance.getCurrentValue( achievementID );
+			int targetValue = (int) AchievementRuleHandler.instance.getTargetValue( achievementID );
+			content.setProgressBarText( currentValue.ToString("#,0")  + " / " + targetValue.ToString("#,0")  );
 
 			mAchievementList.Add(content);
 
