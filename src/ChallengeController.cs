@@ -386,7 +386,7 @@ public class ChallengeController : BaseController
 			itemData.mRewardSpriteName = mRewardSpriteName[(int)reward.mType];
 			itemData.mRewardAmount = reward.mAmount;
 			// The last slot stays hidden behind a question mark until it is the current day.
-			itemData.mIsQuestionMark = ((i == 4) && i != day) ? true : false;
+			itemData.mIsQuestionMark = (i == 4) && i != day;
 			mDailyChallengeItemDataList.Add(itemData);
 		}
 		
@@ -456,10 +456,10 @@ public class ChallengeController : BaseController
 		return item;
 	}
 	
-	void returnWeeklyChallengeItem(WeeklyChallengeItem dailyChallengeItem)
+	void returnWeeklyChallengeItem(WeeklyChallengeItem weeklyChallengeItem)
 	{
-		dailyChallengeItem.gameObject.SetActive(false);
-		mWeeklyChallengeItemCache.Push(dailyChallengeItem);
+		weeklyChallengeItem.gameObject.SetActive(false);
+		mWeeklyChallengeItemCache.Push(weeklyChallengeItem);
 	}
 	
 	void setupDailyChallengeItem()
