@@ -848,8 +848,7 @@ public class CharacterSelectionController : BaseController {
         if (!coreController.isCurrentControlEnable()) return;
 
 		// Show Unlock Message
-		string temp = mLockedMessage;
-		mCharLockedMessage.text = string.Format(LanguageManager.Instance.GetTextValue(temp), mDebugPrice ? 0 : mCharacterDetailsList[mSelectedIndex].mUnlockPrice);
+		mCharLockedMessage.text = string.Format(LanguageManager.Instance.GetTextValue(mLockedMessage), mDebugPrice ? 0 : mCharacterDetailsList[mSelectedIndex].mUnlockPrice);
 
 		SlideInPurchaseMessage();
 	}
