@@ -40,7 +40,7 @@ public class LevelButton : MonoBehaviour
 	
 	public void setSpriteOrder(int order)
 	{
-		(mSprite as tk2dBaseSprite).SortingOrder = order;
+		mSprite.SortingOrder = order;
 	}
 	
 	public void refreshFacebookStatus()

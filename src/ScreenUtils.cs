@@ -73,7 +73,7 @@ public class ScreenUtils {
 		if(safeheight > targetHeight) {
 			// Keeps the aspect ratio at the new height: a 1920x1080 screen with target 540 gives
 			// 1920*540/1080 = 960 wide.
-			int safeWidth = (int)(Screen.width * targetHeight / (float)sNativeHeight);
+			int safeWidth = (int)(Screen.width * targetHeight / sNativeHeight);
 			Screen.SetResolution(safeWidth, targetHeight, Screen.fullScreen, 60);
 		}
 	}

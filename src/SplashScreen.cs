@@ -136,9 +136,9 @@ public class SplashScreen : MonoBehaviour
 			// Force update
 			mUpdateView.SetActive(true);
 
-			((Transform)mUpdateText).GetComponent<tk2dTextMesh>().text 
+			mUpdateText.GetComponent<tk2dTextMesh>().text 
 				= string.Format(LanguageManager.Instance.GetTextValue("VersionUpdateNotice"), minVersion);
-			((Transform)mUpdateButton).GetComponentInChildren<tk2dTextMesh>().text 
+			mUpdateButton.GetComponentInChildren<tk2dTextMesh>().text 
 				= LanguageManager.Instance.GetTextValue("Yes");
 
 			mAudioSource.PlayDelayed(0.12f);
@@ -165,9 +165,9 @@ public class SplashScreen : MonoBehaviour
 				// External storage not available
 				mOBBView.SetActive(true);
 
-				((Transform)mOBBText).GetComponent<tk2dTextMesh>().text 
+				mOBBText.GetComponent<tk2dTextMesh>().text 
 					= "Unable to locate game data path! External storage not available!";
-				((Transform)mOBBButton).GetComponentInChildren<tk2dTextMesh>().text 
+				mOBBButton.GetComponentInChildren<tk2dTextMesh>().text 
 					= LanguageManager.Instance.GetTextValue("OK");
 
 				mAudioSource.PlayDelayed(0.12f);
@@ -184,8 +184,8 @@ public class SplashScreen : MonoBehaviour
 				// Request user to download OBB
 				mOBBView.SetActive(true);
 
-				((Transform)mOBBText).GetComponent<tk2dTextMesh>().text = LanguageManager.Instance.GetTextValue("OBBDownloadNotice");
-				((Transform)mOBBButton).GetComponentInChildren<tk2dTextMesh>().text = LanguageManager.Instance.GetTextValue("OK");
+				mOBBText.GetComponent<tk2dTextMesh>().text = LanguageManager.Instance.GetTextValue("OBBDownloadNotice");
+				mOBBButton.GetComponentInChildren<tk2dTextMesh>().text = LanguageManager.Instance.GetTextValue("OK");
 
 				mAudioSource.PlayDelayed(0.12f);
 
