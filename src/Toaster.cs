@@ -46,8 +46,8 @@ public class Toaster : MonoBehaviour
 			mTitle = LanguageManager.Instance.GetTextValue("ToastChallengeTitle");
 			// The character code picks the icon glyph for coins or for any other reward in the
 			// toast font.
-			string c = ((data.mReward.mType != RewardType.Coin) ? System.Convert.ToChar(182) : System.Convert.ToChar(164)).ToString();
-			mDesc = "+" + data.mReward.mAmount + " " + c;
+			string currency = ((data.mReward.mType != RewardType.Coin) ? System.Convert.ToChar(182) : System.Convert.ToChar(164)).ToString();
+			mDesc = "+" + data.mReward.mAmount + " " + currency;
 			mSpriteName = spriteName;
 		}
 	}
@@ -64,7 +64,7 @@ public class Toaster : MonoBehaviour
 
 	public static void notifyCameraChanged(bool loadingScreen)
 	{
-		if (!(sToastPrefabInstance == null))
+		if (sToastPrefabInstance != null)
 		{
 			sToastPrefabInstance.GetComponent<Toaster>().refreshCamera(loadingScreen);
 		}
@@ -191,33 +191,32 @@ public class Toaster : MonoBehaviour
 			sToastPrefabInstance = (GameObject)Object.Instantiate(Resources.Load<GameObject>("Toaster"));
 		}
 
-		Toaster componentInChildren = sToastPrefabInstance.GetComponent<Toaster>();
-		string text = "toast_challenge_";
+		Toaster toaster = sToastPrefabInstance.GetComponent<Toaster>();
+		string spriteName = "toast_challenge_";
 		if (data.mChallengeType == ChallengeType.Extra)
 		{
 			if (data.mReward.mType == RewardType.Coin)
 			{
-				text += "coin";
+				spriteName += "coin";
 				// Amounts of 1000 or more use the plural sprite, for example
 				// "toast_challenge_coins".
 				if (data.mReward.mAmount >= 1000)
 				{
-					text += "s";
+					spriteName += "s";
 				}
 			}
 			else
 			{
-				text += "gems";
+				spriteName += "gems";
 			}
 		}
 		else
 		{
 			// Daily sprites count from 1, so challenge day 0 gives "toast_challenge_day1".
-			int num = SocialManager.Instance.challengeDay + 1;
-			text = text + "day" + num;
+			int day = SocialManager.Instance.challengeDay + 1;
+			spriteName = spriteName + "day" + day;
 		}
 
-		ToastData data2 = new ToastData(data, text);
-		componentInChildren.toastImpl(data2);
+		toaster.toastImpl(new ToastData(data, spriteName));
 	}
 }
