@@ -325,14 +325,14 @@ public class LevelSelectionController : BaseController
 			levelButton.EvtButtonUp += ButtonUp;
 			levelButton.EvtFBLoginButtonClicked += FBLoginButtonClicked;
 
-			tk2dUILayoutItem layoutItems = new tk2dUILayoutItem();
-			layoutItems.gameObj = newLevelButton;
-			layoutItems.layout = levelButton.GetComponent<tk2dUILayout>();
-			layoutItems.inLayoutList = true;
-			layoutItems.fixedSize = true;
-			layoutItems.sizeProportion = 1;
+			tk2dUILayoutItem layoutItem = new tk2dUILayoutItem();
+			layoutItem.gameObj = newLevelButton;
+			layoutItem.layout = levelButton.GetComponent<tk2dUILayout>();
+			layoutItem.inLayoutList = true;
+			layoutItem.fixedSize = true;
+			layoutItem.sizeProportion = 1;
 
-			mButtonHolderContainerSizer.layoutItems.Add(layoutItems);
+			mButtonHolderContainerSizer.layoutItems.Add(layoutItem);
 			mLevelButtonList.Add(levelButton);
 		}
 		

@@ -302,12 +302,12 @@ public class StoreController : BaseController {
 		Soomla.Store.PurchaseWithMarket purchaseMarket = (Soomla.Store.PurchaseWithMarket)pvi.PurchaseType;
 		string productId = purchaseMarket.MarketItem.ProductId;
 		string currencyCode = purchaseMarket.MarketItem.MarketCurrencyCode;
-		string marketItem = purchaseMarket.MarketItem.MarketPriceAndCurrency;
+		string priceAndCurrency = purchaseMarket.MarketItem.MarketPriceAndCurrency;
 		string amountString = string.Empty;
 		double amount = 0f;
 		// Keeps only digits, commas and dots from the price text, for example "$1,99" becomes
 		// "1,99".
-		foreach(char c in marketItem)
+		foreach(char c in priceAndCurrency)
 		{
 			if(char.IsDigit(c) || c == ',' || c == '.')
 				amountString += c;
