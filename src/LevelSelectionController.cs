@@ -497,11 +497,10 @@ public class LevelSelectionController : BaseController
 				// return to the last unlocked level.
 				updatePreviousSelected = false;
 				
-				string messageKey = mLevelLockedMessageKey;
 				// In debug price mode every unlock costs 0. The same rule is repeated in
 				// SlideInLockedMessage and onLevelUnlockClicked, so they must change together.
 				int unlockPrice = mDebugPrice ? 0 : mLevelDetailsList[mSelectedIndex].mUnlockPrice;
-				mLevelLockedMessage.text = string.Format(LanguageManager.Instance.GetTextValue(messageKey), 
+				mLevelLockedMessage.text = string.Format(LanguageManager.Instance.GetTextValue(mLevelLockedMessageKey), 
 				                                         mLevelDetailsList[mSelectedIndex].mUnlockedDistanceThreshold, 
 				                                         unlockPrice);
 				

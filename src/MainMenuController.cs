@@ -391,16 +391,14 @@ public class MainMenuController : BaseController {
 		}
 		
 		if(index == 0) {
-			string daily = LanguageManager.Instance.GetTextValue("MenuChallengeTodayPrefix") + mDailyChallengeList[0].description;
-			msg = daily;
+			msg = LanguageManager.Instance.GetTextValue("MenuChallengeTodayPrefix") + mDailyChallengeList[0].description;
 		}
 		else if(index == 1) {
 			int currentDay = social.challengeDay;
 			int targetDay = currentDay + 1;
 			Reward reward = social.getRewardForDay(targetDay);
 			string currency = reward.mType == RewardType.Coin ? mCoinChar : mGemChar;
-			string dayReward = string.Format(LanguageManager.Instance.GetTextValue("MenuChallengeDailyReward"), targetDay, currency, reward.mAmount.ToString()); 
-			msg = dayReward;
+			msg = string.Format(LanguageManager.Instance.GetTextValue("MenuChallengeDailyReward"), targetDay, currency, reward.mAmount.ToString());
 		}
 		else if(index == 2) {
 			// Slot 2 moves to the next open weekly challenge. Slot 3 reuses the same index, so its
@@ -417,8 +415,7 @@ public class MainMenuController : BaseController {
 				}
 			}
 			
-			string weekly = string.Format(LanguageManager.Instance.GetTextValue("MenuChallengeWeeklyPrefix"), weeklyChallengeIndex+1) + weeklyChallenge.description;
-			msg = weekly;
+			msg = string.Format(LanguageManager.Instance.GetTextValue("MenuChallengeWeeklyPrefix"), weeklyChallengeIndex+1) + weeklyChallenge.description;
 		}
 		else {
 			ChallengeData weeklyChallenge = mWeeklyChallengeList[mWeeklyChallengeIndex];
@@ -432,8 +429,7 @@ public class MainMenuController : BaseController {
 			
 			string currency = weeklyChallenge.mReward.mType == RewardType.Coin ? mCoinChar : mGemChar;
 			
-			string weeklyReward = string.Format(LanguageManager.Instance.GetTextValue("MenuChallengeWeeklyReward"), weeklyChallengeIndex+1, currency, weeklyChallenge.mReward.mAmount.ToString());
-			msg = weeklyReward;
+			msg = string.Format(LanguageManager.Instance.GetTextValue("MenuChallengeWeeklyReward"), weeklyChallengeIndex+1, currency, weeklyChallenge.mReward.mAmount.ToString());
 		}
 		
 		return msg;
