@@ -40,7 +40,7 @@ public class LevelButton : MonoBehaviour
 	
 	public void setSpriteOrder(int order)
 	{
-		(mSprite as tk2dBaseSprite).SortingOrder = order;
+		mSprite.SortingOrder = order;
 	}
 	
 	public void refreshFacebookStatus()
@@ -325,14 +325,14 @@ public class LevelSelectionController : BaseController
 			levelButton.EvtButtonUp += ButtonUp;
 			levelButton.EvtFBLoginButtonClicked += FBLoginButtonClicked;
 
-			tk2dUILayoutItem layoutItems = new tk2dUILayoutItem();
-			layoutItems.gameObj = newLevelButton;
-			layoutItems.layout = levelButton.GetComponent<tk2dUILayout>();
-			layoutItems.inLayoutList = true;
-			layoutItems.fixedSize = true;
-			layoutItems.sizeProportion = 1;
+			tk2dUILayoutItem layoutItem = new tk2dUILayoutItem();
+			layoutItem.gameObj = newLevelButton;
+			layoutItem.layout = levelButton.GetComponent<tk2dUILayout>();
+			layoutItem.inLayoutList = true;
+			layoutItem.fixedSize = true;
+			layoutItem.sizeProportion = 1;
 
-			mButtonHolderContainerSizer.layoutItems.Add(layoutItems);
+			mButtonHolderContainerSizer.layoutItems.Add(layoutItem);
 			mLevelButtonList.Add(levelButton);
 		}
 		
@@ -497,11 +497,10 @@ public class LevelSelectionController : BaseController
 				// return to the last unlocked level.
 				updatePreviousSelected = false;
 				
-				string messageKey = mLevelLockedMessageKey;
 				// In debug price mode every unlock costs 0. The same rule is repeated in
 				// SlideInLockedMessage and onLevelUnlockClicked, so they must change together.
 				int unlockPrice = mDebugPrice ? 0 : mLevelDetailsList[mSelectedIndex].mUnlockPrice;
-				mLevelLockedMessage.text = string.Format(LanguageManager.Instance.GetTextValue(messageKey), 
+				mLevelLockedMessage.text = string.Format(LanguageManager.Instance.GetTextValue(mLevelLockedMessageKey), 
 				                                         mLevelDetailsList[mSelectedIndex].mUnlockedDistanceThreshold, 
 				                                         unlockPrice);
 				
