@@ -62,7 +62,7 @@ public class BehaviorMortal : MonoBehaviour
 			Transform newTransform = deadObject.transform;
 			newTransform.localPosition = deadTransform.localPosition;
 			// Copies state from the prefab so a reused pooled object does not keep leftovers.
-			PrefabHelper.CopyState( newTransform, mDeadPrefab.transform, 1u);
+			PrefabHelper.CopyState( newTransform, mDeadPrefab.transform, (uint)CopyFlag.TRANSFORM);
 			
 			Rigidbody2D[] rigidBodies = deadObject.GetComponentsInChildren<Rigidbody2D>();
 			foreach (Rigidbody2D rigidBody in rigidBodies) {
@@ -128,7 +128,7 @@ public class BehaviorMortal : MonoBehaviour
 			GameObject deadObject = ObjectPool.instance.GetObjectForType(mDeadOnFirePrefab, deadTransform.parent, false);
 			Transform newTransform = deadObject.transform;
 			newTransform.localPosition = deadTransform.localPosition;
-			PrefabHelper.CopyState( newTransform, mDeadOnFirePrefab.transform, 1u);
+			PrefabHelper.CopyState( newTransform, mDeadOnFirePrefab.transform, (uint)CopyFlag.TRANSFORM);
 		}
 		
 		ObjectPool.instance.PoolObject(gameObject, true);

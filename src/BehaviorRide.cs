@@ -79,7 +79,7 @@ public class BehaviorRide : MonoBehaviour
 				
 				Transform newTransform = deadObject.transform;
 				newTransform.localPosition = deathTransform.localPosition;
-				PrefabHelper.CopyState( newTransform, mDestroyedPrefab.transform, 1u);
+				PrefabHelper.CopyState( newTransform, mDestroyedPrefab.transform, (uint)CopyFlag.TRANSFORM);
 				
 				Rigidbody2D[] rigidBodies = deadObject.GetComponentsInChildren<Rigidbody2D>();
 				foreach( Rigidbody2D rigidBody in rigidBodies )
